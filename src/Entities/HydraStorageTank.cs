@@ -1,0 +1,14 @@
+using FendaVia.Em2s;
+using FendaVia.Influx.Model.Hydraulic;
+using System.Runtime.Serialization;
+
+namespace FendaVia.Influx.Hydra.Entities;
+
+/// <summary>
+/// Storage tank specialisation carrying the Hydra data contract namespace.
+/// </summary>
+[LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraStorageTank))]
+[DataContract(Namespace = HydraConstants.HydraNamespace)]
+public class HydraStorageTank : ModelStorageTank
+{
+}
