@@ -1,0 +1,1 @@
+namespace FendaVia.Em2s { internal static class Placeholder { } }
