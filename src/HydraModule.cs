@@ -10,6 +10,7 @@ using FendaVia.Influx.Hydra.Configuration;
 using FendaVia.Influx.Hydra.Configuration.Export;
 using FendaVia.Influx.Hydra.Entities;
 using FendaVia.Influx.Hydra.Execution;
+using FendaVia.Influx.Hydra.Import.Service;
 using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Hydra.Project.Input;
 using FendaVia.Influx.Hydra.Project.Input.InitialConditions;

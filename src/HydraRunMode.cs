@@ -6,7 +6,7 @@ namespace FendaVia.Influx.Hydra;
 /// <summary>
 ///     Hydrared run mode.
 /// </summary>
-[DataContract(Namespace = HydraEntityBase.SerializationNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraRunMode))]
 public enum HydraRunMode
 {

@@ -1,5 +1,4 @@
 using FendaVia.Em2s;
-using FendaVia.Influx.Hydra.Entities;
 using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Spatial;
 using System;

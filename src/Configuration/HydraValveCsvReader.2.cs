@@ -1,6 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using FendaVia.Em2s;
-using FendaVia.Influx.Hydra.Entities;
+using ClearingMode = FendaVia.Influx.Hydra.Entities.ClearingMode;
 using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Spatial;
 
@@ -52,32 +52,6 @@ public class HydraValveCsvReader : HydraObjectCsvReader
         import.Links.AddRange(valves);
     }
 }
-
-#region ModelValveCsvLine
-
-internal class ModelValveCsvLine : ModelLinkCsvLine
-{
-    // Largeur
-    [HydraFieldColumnLabel("Largeur", false)]
-    public double Width { get; set; }
-
-    // Z radier
-    [HydraFieldColumnLabel("Z radier", false)]
-    [Required]
-    public double InvertElevation { get; set; }
-
-    // Z voute
-    [HydraFieldColumnLabel("Z voute", false)]
-    [Required]
-    public double RoofElevation { get; set; }
-
-    // Mode d'action
-    [HydraFieldColumnLabel("Mode d action", false)]
-    [Required]
-    public string Type { get; set; }
-}
-
-#endregion
 
 /// <summary>
 /// Maps the action mode column to a clearing direction, shared by all valve readers.

@@ -1,5 +1,5 @@
 using FendaVia.Em2s;
-using FendaVia.Influx.Hydra.Entities;
+using ClearingMode = FendaVia.Influx.Hydra.Entities.ClearingMode;
 using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Spatial;
 using System;

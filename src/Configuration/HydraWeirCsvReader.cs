@@ -4,7 +4,6 @@ using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Spatial;
 
 using FendaVia.Influx.Hydra;
-using FendaVia.Influx.Hydra.Entities;
 using FendaVia.Influx.Model.Hydraulic;
 using FendaVia.Em2s;
 using System;

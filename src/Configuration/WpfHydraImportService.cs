@@ -6,6 +6,7 @@ using FendaVia.Em2s;
 using FendaVia.Influx.Hydra.Entities;
 using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Hydra.Configuration.Export;
+using FendaVia.Influx.Hydra.Import.Service;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using FendaVia.Influx.Configuration.Export;

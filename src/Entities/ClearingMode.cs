@@ -6,7 +6,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// <summary>
 ///     Specify the clearing mode of a valve
 /// </summary>
-[DataContract(Name = "ClearingMode", Namespace = HydraEntityBase.SerializationNamespace)]
+[DataContract(Name = "ClearingMode", Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.ValveType))]
 public enum ClearingMode
 {

@@ -24,7 +24,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// Hydraulic model entity. The name must start with a letter and contain only letters, digits and
 /// underscores, and the model folder must exist on disk.
 /// </summary>
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraModel))]
 public class HydraModel : HydraulicModel
 {

@@ -8,7 +8,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// Pump specialisation used only to tag Hydra equipment with its own data contract namespace.
 /// </summary>
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraPump))]
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 public class HydraPump : ModelPump
 {
 }

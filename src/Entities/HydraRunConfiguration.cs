@@ -11,7 +11,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// <summary>
 /// Run settings for a Hydra model. The report, rain and input steps all default to 5 minutes.
 /// </summary>
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraRunConfiguration))]
 public class HydraRunConfiguration : RunConfiguration
 {

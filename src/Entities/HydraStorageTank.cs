@@ -8,7 +8,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// Storage tank specialisation carrying the Hydra data contract namespace.
 /// </summary>
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraStorageTank))]
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 public class HydraStorageTank : ModelStorageTank
 {
 }

@@ -11,7 +11,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// <summary>
 /// Groups per-tank initial levels. The list starts empty, so a new group has no tank entries.
 /// </summary>
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraStorageTankLevelInitialConditions))]
 public class HydraStorageTankLevelInitialConditions : HydraulicModelElement
 {
@@ -30,7 +30,7 @@ public class HydraStorageTankLevelInitialConditions : HydraulicModelElement
 /// Initial level for a single tank, matched by name. A valid entry needs a name and at least one
 /// level input.
 /// </summary>
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraStorageTankLevelInitialCondition))]
 public class HydraStorageTankLevelInitialCondition : IContextualValidatableObject
 {
@@ -85,7 +85,7 @@ public class HydraStorageTankLevelInitialCondition : IContextualValidatableObjec
 /// Level input type for tank initial conditions. It exists so these inputs get their own display
 /// name and contract namespace.
 /// </summary>
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.TimeSeries))]
 public class HydraStorageTankLevelInitialConditionLevelInput : InitialConditionInput
 {

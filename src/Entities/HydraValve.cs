@@ -10,7 +10,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// Valve whose clearing direction decides which edge of the opening counts as fully open.
 /// </summary>
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraValve))]
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 public class HydraValve : ModelValve
 {
     [DataMember]

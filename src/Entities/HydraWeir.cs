@@ -8,7 +8,7 @@ namespace FendaVia.Influx.Hydra.Entities;
 /// Weir specialisation carrying the Hydra data contract namespace.
 /// </summary>
 [LocalizableDisplayName(typeof(HydraResources), nameof(HydraResources.HydraWeir))]
-[DataContract(Namespace = HydraConstants.HydraNamespace)]
+[DataContract(Namespace = Consts.DataContractNamespace)]
 public class HydraWeir : ModelWeir
 {
 }

@@ -5,7 +5,6 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Influx.Hydra.Entities;
 using FendaVia.Influx.Hydra.Execution;
-using FendaVia.Influx.Hydra.Model;
 using FendaVia.Influx.Hydra.Project;
 
 namespace FendaVia.Influx.Hydra.Project

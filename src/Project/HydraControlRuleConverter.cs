@@ -1,6 +1,5 @@
 using System.Text;
 using FendaVia.Em2s;
-using FendaVia.Influx.Hydra.Model;
 using FendaVia.Influx.Model;
 using FendaVia.Influx.Model.Hydraulic;
 

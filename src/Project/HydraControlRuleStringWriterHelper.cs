@@ -5,7 +5,7 @@ namespace FendaVia.Influx.Hydra.Project;
 
 public static class HydraControlRuleStringWriterHelper
 {
-    public static void AppendLinkNameAndType(StringBuilder builder, Link link)
+    public static void AppendLinkNameAndType(this StringBuilder builder, Link link)
     {
         ValidationHelper.IsNotNull(builder);
         ValidationHelper.IsNotNull(link);
@@ -22,7 +22,7 @@ public static class HydraControlRuleStringWriterHelper
             .AppendLine();
     }
 
-    public static void AppendSubModelSection(StringBuilder builder, string subModel)
+    public static void AppendSubModelSection(this StringBuilder builder, string subModel)
     {
         builder.AppendLine("!----------------------------");
         builder.Append("! ").AppendLine(subModel);

@@ -156,7 +156,7 @@ namespace FendaVia.Influx.Hydra.Project
             // Interpolates between roof and invert. With roof 12, invert 10 and 0.25 open,
             // downward clearing gives 12 - 0.25 * 2 = 11.5 and upward clearing gives 10 + 0.25 * 2
             // = 10.5.
-            if (roof != null && invert != null && roof - invert > 0 && clearingMode != ClearingMode.None)
+            if (roof != null && invert != null && roof - invert > 0 && clearingMode != ClearingMode.Unknown)
             {
                 double height = (double)roof - (double)invert;
                 switch (clearingMode)

@@ -3,7 +3,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using FendaVia.Em2s;
 using FendaVia.Influx.Hydra.Execution;
-using FendaVia.Influx.Hydra.Model;
 
 namespace FendaVia.Influx.Hydra.Project
 {

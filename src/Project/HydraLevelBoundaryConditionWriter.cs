@@ -160,7 +160,7 @@ namespace FendaVia.Influx.Hydra.Project
                         double intervalStartTimeOffset = GetStartTimeOffset(timeOfForecast, start, interval.Start);
                         double intervalEndTimeOffset = GetEndTimeOffset(timeOfForecast, interval.End);
 
-                        double value = GetIntervalConditionValue(interval, condition, useZFormat: false);
+                        double value = GetIntervalConditionValue(interval, condition);
 
                         // The last interval, whose end reaches the run end, is written without an
                         // upper bound so the value holds until the simulation stops.
@@ -203,7 +203,7 @@ namespace FendaVia.Influx.Hydra.Project
                         // Each variable rule is an IF block that sets the variable to the interval
                         // value with three decimals, closed by ENDIF.
                         variableLevelBuilder.AppendLine(string.Format(Consts.HydraCulture, "    SET  {0} = {1:0.000}", condition.ModelElementId,
-                            GetIntervalConditionValue(interval, condition, useZFormat: false)));
+                            GetIntervalConditionValue(interval, condition)));
                         variableLevelBuilder.AppendLine();
 
                         // Closing if for time value

@@ -66,7 +66,7 @@ namespace FendaVia.Influx.Hydra.Project
             foreach (var controlRule in modelControlRules)
             {
                 var action = HydraControlRuleActionResolver.GetControlRuleActionCode(link, controlRule);
-                if (action == HydraControlRuleAction.None)
+                if (action == HydraControlRuleAction.Unknown)
                 {
                     throw new InvalidOperationException($"{controlRule.Type.ToString("G")} rule action not found for element '{link.Id}' of type '{hydraType}'.");
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using FendaVia.Influx.Configuration;
+using FendaVia.Influx.Hydra.Configuration;
 using FendaVia.Influx.Hydra.Entities;
 using FendaVia.Influx.Model.Hydraulic;
 

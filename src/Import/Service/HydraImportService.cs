@@ -2,6 +2,7 @@ using System.IO;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using FendaVia.Influx.Hydra.Configuration;
 using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Model.Hydraulic;
 
