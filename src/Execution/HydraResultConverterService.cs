@@ -47,7 +47,7 @@ namespace FendaVia.Influx.Hydra.Execution
                         // Level is produced only for valved links, as opening fractions computed
                         // from G4; nodes get no level output.
                         var valvedLinks = from l in observationElement.Links
-                                          where l.Type == LinkType.Valved
+                                          where l.Type == LinkType.Valve
                                           select l;
                         if (valvedLinks.Any())
                         {
@@ -56,7 +56,7 @@ namespace FendaVia.Influx.Hydra.Execution
                         break;
                     case HydraulicModelResultType.Velocity:
                     {
-                        result.AddRange(ConvertHydraLinkResult(observationElement.Links.Where(l => l.Type != LinkType.Valved), hydraResults, (_, r) => r.G3, observationElement.Type, resamplingOption, isMagesV1Model));
+                        result.AddRange(ConvertHydraLinkResult(observationElement.Links.Where(l => l.Type != LinkType.Valve), hydraResults, (_, r) => r.G3, observationElement.Type, resamplingOption, isMagesV1Model));
                         break;
                     }
                     case HydraulicModelResultType.EflowVqObs:

@@ -41,10 +41,10 @@ public class HydraImportService : IHydraModelImportService
 
         foreach (var link in import.Links)
         {
-            // On input, UpstreamNode holds the node id; it is replaced by the matching node
+            // The readers fill UpstreamNodeId / DownstreamNodeId; the link gets the matching node
             // object, or null when no node matches, and duplicate ids throw.
-            link.UpstreamNode = import.Nodes.SingleOrDefault(n => n.Id.Equals(link.UpstreamNode));
-            link.DownstreamNode = import.Nodes.SingleOrDefault(n => n.Id.Equals(link.DownstreamNode));
+            link.UpstreamNode = import.Nodes.SingleOrDefault(n => n.Id.Equals(link.UpstreamNodeId));
+            link.DownstreamNode = import.Nodes.SingleOrDefault(n => n.Id.Equals(link.DownstreamNodeId));
         }
 
         structure.SetModel(import.Nodes.ToArray(), import.Links.ToArray(), import.Catchments.ToArray());
