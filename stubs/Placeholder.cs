@@ -1,1 +1,0 @@
-namespace FendaVia.Em2s { internal static class Placeholder { } }
