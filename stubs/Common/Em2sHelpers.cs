@@ -109,11 +109,6 @@ namespace FendaVia.Em2s
             }
         }
 
-        public static IEnumerable<T> AsEnumerable<T>(this T item)
-        {
-            yield return item;
-        }
-
         public static StringBuilder AppendLine(this StringBuilder builder, string format, params object[] args) =>
             builder.AppendFormat(CultureInfo.InvariantCulture, format, args).AppendLine();
     }

@@ -12,7 +12,7 @@ namespace FendaVia.Em2s
     public static class DataContractConstants
     {
         /// <summary>Root namespace of the Influx data contracts.</summary>
-        public const string InfluxNamespace = "http://schemas.fendavia.com/influx";
+        public const string InfluxNamespace = "http://schemas.fendavia.example/influx";
 
         /// <summary>Namespace of the Hydra module's data contracts.</summary>
         public const string InfluxHydraNamespace = InfluxNamespace + "/hydra";

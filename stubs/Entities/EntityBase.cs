@@ -3,6 +3,7 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel.DataAnnotations;
 using FendaVia.Em2s.Configuration;
+using FendaVia.Influx.Execution;
 
 namespace FendaVia.Em2s
 {
@@ -13,6 +14,7 @@ namespace FendaVia.Em2s
     public abstract class EntityBase : IContextualValidatableObject
     {
         private EntityBase parent;
+        private Guid? parentId;
 
         protected EntityBase()
         {
@@ -25,19 +27,45 @@ namespace FendaVia.Em2s
         /// <summary>Gets or sets the name of the entity.</summary>
         public string Name { get; set; }
 
-        /// <summary>Gets or sets the parent entity (e.g. the model that owns an equipment).</summary>
+        /// <summary>
+        /// Gets or sets the parent entity (e.g. the model that owns an equipment). When only
+        /// <see cref="ParentId"/> is known, the parent is looked up in the entity store of
+        /// <see cref="ServiceProvider"/>.
+        /// </summary>
         public EntityBase Parent
         {
-            get => parent;
+            get
+            {
+                if (parent == null && ParentId.HasValue
+                    && ServiceProvider?.GetService(typeof(IExecutionEntityStore)) is IExecutionEntityStore store)
+                {
+                    parent = store.GetEntityIfExists(ParentId.Value);
+                }
+
+                return parent;
+            }
+
             set
             {
                 parent = value;
-                ParentId = value?.Id;
+                parentId = value?.Id;
             }
         }
 
-        /// <summary>Gets or sets the id of the parent entity; kept when only the id is known.</summary>
-        public Guid? ParentId { get; set; }
+        /// <summary>Gets or sets the id of the parent entity; setting another id drops the known parent.</summary>
+        public Guid? ParentId
+        {
+            get => parentId;
+            set
+            {
+                if (parent != null && parent.Id != value)
+                {
+                    parent = null;
+                }
+
+                parentId = value;
+            }
+        }
 
         /// <summary>Gets or sets the services of the application that holds the entity.</summary>
         public IServiceProvider ServiceProvider { get; set; }

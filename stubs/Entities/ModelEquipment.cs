@@ -20,15 +20,7 @@ namespace FendaVia.Influx.Model.Hydraulic
         public Guid ModelId
         {
             get => ParentId ?? Guid.Empty;
-            set
-            {
-                if (Parent != null && Parent.Id != value)
-                {
-                    Parent = null;
-                }
-
-                ParentId = value == Guid.Empty ? null : value;
-            }
+            set => ParentId = value == Guid.Empty ? null : value;
         }
 
         /// <summary>Gets the model the element belongs to.</summary>

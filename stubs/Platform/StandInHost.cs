@@ -1,6 +1,7 @@
 // Stand-in for the host platform (not the real host): a small host that starts modules the way the
 // platform does (HOST.md, "Start-up") and gives example/ and tests/ access to what they registered.
 using System.Reflection;
+using FendaVia.ComputeManager.Batch.Client;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Execution;
@@ -67,6 +68,9 @@ namespace FendaVia.Influx.Hosting
             WorkingDirectory = string.IsNullOrEmpty(influx["WorkingDirectory"])
                 ? Path.Combine(Path.GetTempPath(), "Influx", "Work")
                 : influx["WorkingDirectory"];
+
+            // The compute manager's executable profiles (profile name -> command line).
+            ExecutableProfiles.ConfigureFrom(configuration);
 
             Quantities = Enum.GetValues<StandardQuantities>().ToDictionary(q => q, q => new Quantity(q.ToString()));
 
