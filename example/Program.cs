@@ -18,6 +18,18 @@ public static class Program
             case "start":
                 PrintRegistrations(host, Console.Out);
                 return 0;
+            case "import":
+                return ImportCommands.Import(host, args[1..], Console.Out);
+            case "sync":
+                return ImportCommands.Synchronize(host, args[1..], Console.Out);
+            case "run":
+                return RunCommand.Run(host, args[1..], Console.Out);
+            case "export":
+                return ExportCommand.Export(host, args[1..], Console.Out);
+            case "forms":
+                return ConfiguratorCommand.PrintFormsAndTree(host, Console.Out);
+            case "validate":
+                return ValidateCommand.Validate(host, args[1..], Console.Out);
             default:
                 Console.Error.WriteLine($"Unknown command '{command}'. See README.md.");
                 return 2;

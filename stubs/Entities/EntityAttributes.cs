@@ -84,8 +84,6 @@ namespace FendaVia.Em2s
         WaterLevel,
         OpenChannelFlowForCinematicVelocity,
         RainIntensity,
-        Volume,
-        Percentage,
     }
 
     /// <summary>
