@@ -1,6 +1,5 @@
 // Stand-in for the host platform (not the real host): a small host that starts modules the way the
 // platform does (HOST.md, "Start-up") and gives example/ and tests/ access to what they registered.
-using System.Reflection;
 using FendaVia.ComputeManager.Batch.Client;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
@@ -10,6 +9,7 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.AutoConfigurators;
 using FendaVia.Influx.Configuration;
 using FendaVia.Influx.Configuration.Export;
+using FendaVia.Influx.EquipmentConstraint;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
 using FendaVia.Influx.Model.Hydraulic.Execution;
@@ -38,8 +38,6 @@ namespace FendaVia.Influx.Hosting
         private readonly List<Type> validatorTypes = new();
         private readonly RuntimeFeatures features = new();
         private readonly ILoggerFactory loggerFactory;
-        private readonly object reroutingManager;
-        private readonly (Type Service, Type Implementation)? reroutingRegistration;
         private List<InfluxModule> modules;
         private ServiceProvider executionServices;
         private ServiceProvider configurationServices;
@@ -73,13 +71,6 @@ namespace FendaVia.Influx.Hosting
             ExecutableProfiles.ConfigureFrom(configuration);
 
             Quantities = Enum.GetValues<StandardQuantities>().ToDictionary(q => q, q => new Quantity(q.ToString()));
-
-            reroutingRegistration = FindStandInImplementation("IReroutingManager");
-            if (reroutingRegistration is { } rerouting && rerouting.Implementation.GetConstructor(Type.EmptyTypes) is not null)
-            {
-                // One instance shared by both containers.
-                reroutingManager = Activator.CreateInstance(rerouting.Implementation);
-            }
         }
 
         public IConfiguration Configuration { get; }
@@ -92,6 +83,9 @@ namespace FendaVia.Influx.Hosting
 
         /// <summary>The export manager (its definitions by name).</summary>
         public ConfigurationExportManager ExportManager { get; } = new();
+
+        /// <summary>The reroutings (one manager shared by both containers).</summary>
+        public ReroutingManager ReroutingManager { get; } = new();
 
         /// <summary>The run service of each model type.</summary>
         public HydraulicModelRunServiceFactory RunServiceFactory { get; } = new();
@@ -305,38 +299,7 @@ namespace FendaVia.Influx.Hosting
             services.AddSingleton<IHierarchyService>(HierarchyService);
             services.AddSingleton<IConfigurationExportManager>(ExportManager);
             services.AddSingleton<IHydraulicModelRunServiceFactory>(RunServiceFactory);
-
-            if (reroutingRegistration is { } rerouting)
-            {
-                if (reroutingManager is not null)
-                {
-                    services.AddSingleton(rerouting.Service, reroutingManager);
-                }
-                else
-                {
-                    services.AddSingleton(rerouting.Service, rerouting.Implementation);
-                }
-            }
-        }
-
-        /// <summary>The stand-in interface of this name and its implementation, if the stand-in has them.</summary>
-        private static (Type Service, Type Implementation)? FindStandInImplementation(string interfaceName)
-        {
-            Type[] types;
-            try
-            {
-                types = typeof(StandInHost).Assembly.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(t => t is not null).ToArray();
-            }
-
-            var service = types.FirstOrDefault(t => t.IsInterface && t.Name == interfaceName);
-            var implementation = service is null
-                ? null
-                : types.FirstOrDefault(t => t.IsClass && !t.IsAbstract && t.IsPublic && service.IsAssignableFrom(t));
-            return implementation is null ? null : (service, implementation);
+            services.AddSingleton<IReroutingManager>(ReroutingManager);
         }
 
         private static List<InfluxModule> OrderModules(InfluxModule module)
