@@ -1,5 +1,6 @@
 // Stand-in for the host platform (not the real host): a small host that starts modules the way the
 // platform does (HOST.md, "Start-up") and gives example/ and tests/ access to what they registered.
+using System.Reflection;
 using FendaVia.ComputeManager.Batch.Client;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Configuration;
