@@ -274,7 +274,7 @@ public abstract class HydraObjectCsvReader
                 return 0d;
             }
 
-            return double.Parse(value, CultureInfo.InvariantCulture);
+            return double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
         }
 
         // Only int, string and double properties can be mapped; any other type fails on every line

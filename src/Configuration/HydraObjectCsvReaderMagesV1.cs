@@ -234,7 +234,7 @@ namespace FendaVia.Influx.Hydra.Configuration
 
             if (fieldType == typeof(double))
             {
-                return double.Parse(value, CultureInfo.InvariantCulture);
+                return double.Parse(value, NumberStyles.Float, CultureInfo.InvariantCulture);
             }
 
             throw new InvalidOperationException("Unsupported field type.");

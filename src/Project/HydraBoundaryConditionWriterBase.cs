@@ -35,8 +35,7 @@ public abstract class HydraBoundaryConditionWriterBase
             return intervalList;
         }
 
-        // Acts as the closing time for the last interval and as the fallback end when only one
-        // time is present.
+        // Acts as the closing time for the last interval when appendEndInterval is set.
         DateTime maxDateTime = DateTime.MaxValue.ToUniversalTime();
         DateTime[] dateTimeArray;
         if (appendEndInterval)
@@ -63,13 +62,9 @@ public abstract class HydraBoundaryConditionWriterBase
         DateTime end = maxDateTime;
         while (index < dateTimeArray.Length)
         {
-            if (index < dateTimeArray.Length - 1)
-            {
-                end = dateTimeArray[index + 1];
-            }
+            end = dateTimeArray[index];
 
-            // Skips the zero-length interval that arises when the fallback end equals the current
-            // start.
+            // The times are distinct, so no interval has zero length.
             if (start != end)
             {
                 intervalList.Add(new TimeInterval(start, end));

@@ -71,9 +71,10 @@ namespace FendaVia.Em2s
         public IServiceProvider ServiceProvider { get; set; }
 
         /// <summary>
-        /// Validates the entity: the data annotations of its public properties, then
-        /// <see cref="OnValidate(IObjectValidationContext)"/>, then, within a configuration version,
-        /// <see cref="OnValidate(IConfigurationVersionObjectValidationContext)"/>.
+        /// Validates the entity: the data annotations of its public properties, the parts it holds
+        /// that validate themselves (<see cref="IContextualValidatableObject"/> values, alone or in a
+        /// plain collection, that are not entities), then <see cref="OnValidate(IObjectValidationContext)"/>,
+        /// then, within a configuration version, <see cref="OnValidate(IConfigurationVersionObjectValidationContext)"/>.
         /// </summary>
         public void Validate(IObjectValidationContext context)
         {
@@ -88,11 +89,31 @@ namespace FendaVia.Em2s
                 }
             }
 
+            foreach (var part in GetValidatableParts())
+            {
+                part.Validate(context);
+            }
+
             OnValidate(context);
 
             if (context is IConfigurationVersionObjectValidationContext versionContext)
             {
                 OnValidate(versionContext);
+            }
+        }
+
+        private IEnumerable<IContextualValidatableObject> GetValidatableParts()
+        {
+            foreach (var property in ReflectionTools.GetProperties(GetType()).Where(p => p.IsDataMember()))
+            {
+                var value = property.GetValue(this);
+                var items = value is System.Collections.IEnumerable sequence && value is not string && value is not IEntityCollection
+                    ? sequence.Cast<object>()
+                    : new[] { value };
+                foreach (var part in items.OfType<IContextualValidatableObject>().Where(item => item is not EntityBase))
+                {
+                    yield return part;
+                }
             }
         }
 

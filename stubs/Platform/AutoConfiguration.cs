@@ -43,9 +43,15 @@ namespace FendaVia.Influx.AutoConfigurators
 
         public Quantity GetQuantity(StandardQuantities quantity) => quantities.GetValueOrDefault(quantity);
 
+        /// <summary>Saves a changed entity the way the host saves one: its save hook (an Influx entity), then the store.</summary>
         public void UpdateEntity(EntityBase entity)
         {
             ArgumentNullException.ThrowIfNull(entity);
+            if (entity is FendaVia.Influx.Entities.InfluxEntityBase influxEntity)
+            {
+                influxEntity.SaveInfluxEntity(new FendaVia.Influx.Entities.InfluxEntitySaveChangesContext(quantities));
+            }
+
             store.Update(entity);
             if (!updated.Contains(entity))
             {

@@ -58,6 +58,38 @@ namespace FendaVia.Influx.Configuration.Export
             var list = entities.ToList();
             return Definitions.Values.SelectMany(d => d.Export(list)).ToList();
         }
+
+        /// <summary>
+        /// Runs every definition over <paramref name="entities"/> and writes one file per export into
+        /// <paramref name="folder"/> (created if needed): its file name, characters a file name cannot
+        /// hold replaced by '_', plus ".csv"; its text is <see cref="ConfigurationExport.ToCsv"/>.
+        /// Returns the paths written, in export order.
+        /// </summary>
+        public IReadOnlyList<string> ExportToFolder(IEnumerable<EntityBase> entities, string folder)
+        {
+            ArgumentException.ThrowIfNullOrEmpty(folder);
+
+            var exports = Export(entities);
+            Directory.CreateDirectory(folder);
+            var paths = new List<string>();
+            foreach (var export in exports)
+            {
+                var name = string.Concat((export.FileName ?? string.Empty).Select(c => InvalidFileNameChars.Contains(c) ? '_' : c));
+                var path = Path.Combine(folder, name + ".csv");
+                if (paths.Contains(path))
+                {
+                    throw new InvalidOperationException($"Two exports are named '{export.FileName}'.");
+                }
+
+                File.WriteAllText(path, export.ToCsv());
+                paths.Add(path);
+            }
+
+            return paths;
+        }
+
+        // The characters no file name may hold on the platform's systems (Windows' set, which holds Unix's '/').
+        private static readonly char[] InvalidFileNameChars = "<>:\"/\\|?*".Concat(Enumerable.Range(0, 32).Select(i => (char)i)).ToArray();
     }
 
     /// <summary>One line of an export file: its cells.</summary>

@@ -10,6 +10,7 @@ using FendaVia.Em2s.TimeSeries;
 using FendaVia.Influx.AutoConfigurators;
 using FendaVia.Influx.Configuration;
 using FendaVia.Influx.Configuration.Export;
+using FendaVia.Influx.Entities;
 using FendaVia.Influx.EquipmentConstraint;
 using FendaVia.Influx.Execution;
 using FendaVia.Influx.Hierarchies;
@@ -211,7 +212,7 @@ namespace FendaVia.Influx.Hosting
             }
         }
 
-        /// <summary>Creates the import service registered under <paramref name="key"/> through the configuration container.</summary>
+        /// <summary>Creates the import service registered under <paramref name="key"/> (its parameterless constructor, or through the configuration container).</summary>
         public IConfigurationImport CreateImportService(string key)
         {
             if (!ImportServices.TryGetValue(key, out var type))
@@ -219,7 +220,11 @@ namespace FendaVia.Influx.Hosting
                 throw new KeyNotFoundException($"No import service is registered under '{key}'.");
             }
 
-            return (IConfigurationImport)ActivatorUtilities.CreateInstance(ConfigurationServices, type);
+            // The registration holds a type, not a container registration: the host creates the service
+            // with its parameterless constructor when it has one (it then builds what it uses itself).
+            return (IConfigurationImport)(type.GetConstructor(Type.EmptyTypes) != null
+                ? Activator.CreateInstance(type)
+                : ActivatorUtilities.CreateInstance(ConfigurationServices, type));
         }
 
         /// <summary>An import context over the entity store (its changes go into the store).</summary>
@@ -229,16 +234,75 @@ namespace FendaVia.Influx.Hosting
         public IReadOnlyList<IConfigurationVersionValidator> CreateValidators() =>
             validatorTypes.Select(t => (IConfigurationVersionValidator)ActivatorUtilities.CreateInstance(ConfigurationServices, t)).ToList();
 
-        /// <summary>Runs every validator over the entity store; returns the collected errors and warnings.</summary>
+        /// <summary>
+        /// Validates the configuration version held by the entity store: every entity (those of the
+        /// store and those they hold through entity references and collections, each once) in its own
+        /// context, then every recorded validator; returns the collected errors and warnings.
+        /// </summary>
         public ConfigurationVersionValidationContext ValidateConfiguration()
         {
             var context = new ConfigurationVersionValidationContext(EntityStore);
+            foreach (var entity in GetConfigurationEntities())
+            {
+                context.Validate(entity);
+            }
+
             foreach (var validator in CreateValidators())
             {
                 validator.Validate(context);
             }
 
             return context;
+        }
+
+        /// <summary>
+        /// Saves an entity: lets an Influx entity prepare itself (its save hook, with <see cref="Quantities"/>),
+        /// then stores it in place of the entity of the same id, or adds it.
+        /// </summary>
+        public void SaveEntity(EntityBase entity)
+        {
+            ArgumentNullException.ThrowIfNull(entity);
+            if (entity is InfluxEntityBase influxEntity)
+            {
+                influxEntity.SaveInfluxEntity(new InfluxEntitySaveChangesContext(Quantities));
+            }
+
+            EntityStore.Update(entity);
+        }
+
+        /// <summary>The entities of the store, then the entities they hold (references, entity collections), each once.</summary>
+        public IReadOnlyList<EntityBase> GetConfigurationEntities()
+        {
+            var found = new List<EntityBase>();
+            var seen = new HashSet<EntityBase>(ReferenceEqualityComparer.Instance);
+            var pending = new Queue<EntityBase>(EntityStore.All);
+            while (pending.Count > 0)
+            {
+                var entity = pending.Dequeue();
+                if (!seen.Add(entity))
+                {
+                    continue;
+                }
+
+                found.Add(entity);
+                foreach (var property in ReflectionTools.GetProperties(entity.GetType())
+                                                        .Where(p => ReflectionTools.IsReference(p.PropertyType) || ReflectionTools.IsEntityCollection(p.PropertyType)))
+                {
+                    var value = property.GetValue(entity);
+                    var held = value switch
+                    {
+                        IEntityReference reference => new[] { reference.Instance },
+                        IEntityCollection collection => collection.Items.OfType<EntityBase>(),
+                        _ => Enumerable.Empty<EntityBase>(),
+                    };
+                    foreach (var child in held.Where(e => e is not null))
+                    {
+                        pending.Enqueue(child);
+                    }
+                }
+            }
+
+            return found;
         }
 
         /// <summary>Creates the form metadata builders and records what they declare.</summary>

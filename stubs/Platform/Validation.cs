@@ -1,5 +1,6 @@
 // Stand-in for the host platform (not the real host): validation of entities and of configuration
-// versions (contexts that collect errors and warnings with their messages).
+// versions (contexts that collect errors and warnings with their messages, each message with the
+// entity it is about).
 using FendaVia.Em2s.Execution;
 
 namespace FendaVia.Em2s
@@ -28,6 +29,24 @@ namespace FendaVia.Em2s
         public override string ToString() => $"{Type}: {Message}";
     }
 
+    /// <summary>How serious a validation message is.</summary>
+    public enum ValidationSeverity
+    {
+        /// <summary>An <see cref="ObjectValidationErrorType.Invalid"/> error.</summary>
+        Error,
+
+        /// <summary>A <see cref="ObjectValidationErrorType.CriticalWarning"/> error.</summary>
+        CriticalWarning,
+
+        Warning,
+    }
+
+    /// <summary>A message of a validation: its severity, the entity it is about (null for the configuration version as a whole) and its text.</summary>
+    public sealed record ValidationMessage(ValidationSeverity Severity, EntityBase Entity, string Text)
+    {
+        public bool IsError => Severity != ValidationSeverity.Warning;
+    }
+
     /// <summary>Collects what validating an object finds.</summary>
     public interface IObjectValidationContext
     {
@@ -50,15 +69,27 @@ namespace FendaVia.Em2s
         void Validate(IObjectValidationContext context);
     }
 
-    /// <summary>Collects errors and warnings.</summary>
-    public class ObjectValidationContext : IConfigurationVersionObjectValidationContext
+    /// <summary>Collects the errors and warnings of one object (<see cref="Entity"/>, when it is an entity).</summary>
+    public class ObjectValidationContext : IObjectValidationContext
     {
         private readonly List<ObjectValidationError> errors = new();
         private readonly List<string> warnings = new();
+        private readonly List<ValidationMessage> messages = new();
+
+        public ObjectValidationContext(EntityBase entity = null)
+        {
+            Entity = entity;
+        }
+
+        /// <summary>The validated entity, or null.</summary>
+        public EntityBase Entity { get; }
 
         public IReadOnlyList<ObjectValidationError> Errors => errors;
 
         public IReadOnlyList<string> Warnings => warnings;
+
+        /// <summary>The errors and warnings, in the order they were added.</summary>
+        public IReadOnlyList<ValidationMessage> Messages => messages;
 
         public bool HasErrors => errors.Count > 0;
 
@@ -66,11 +97,26 @@ namespace FendaVia.Em2s
         {
             ArgumentNullException.ThrowIfNull(error);
             errors.Add(error);
+            var severity = error.Type == ObjectValidationErrorType.CriticalWarning ? ValidationSeverity.CriticalWarning : ValidationSeverity.Error;
+            messages.Add(new ValidationMessage(severity, Entity, error.Message));
         }
 
         public void AddError(string message) => AddError(new ObjectValidationError(ObjectValidationErrorType.Invalid, message));
 
-        public void AddWarning(string message) => warnings.Add(message);
+        public void AddWarning(string message)
+        {
+            warnings.Add(message);
+            messages.Add(new ValidationMessage(ValidationSeverity.Warning, Entity, message));
+        }
+    }
+
+    /// <summary>The validation context of an entity of a configuration version.</summary>
+    public class ConfigurationVersionObjectValidationContext : ObjectValidationContext, IConfigurationVersionObjectValidationContext
+    {
+        public ConfigurationVersionObjectValidationContext(EntityBase entity)
+            : base(entity)
+        {
+        }
     }
 }
 
@@ -89,14 +135,41 @@ namespace FendaVia.Em2s.Configuration
         void AddWarning(string message);
     }
 
-    /// <summary>Validates the entity store's configuration, collecting errors and warnings.</summary>
-    public class ConfigurationVersionValidationContext : ObjectValidationContext, IConfigurationVersionValidationContext
+    /// <summary>
+    /// Validates the configuration version held by an entity store: each entity in its own context
+    /// (<see cref="Validate(EntityBase)"/>), and the validators' warnings on the version as a whole.
+    /// Every message is kept, in order.
+    /// </summary>
+    public class ConfigurationVersionValidationContext : IConfigurationVersionValidationContext
     {
+        private readonly List<ValidationMessage> messages = new();
+
         public ConfigurationVersionValidationContext(IEntityStore entityStore)
         {
             EntityStore = entityStore ?? throw new ArgumentNullException(nameof(entityStore));
         }
 
         public IEntityStore EntityStore { get; }
+
+        public IReadOnlyList<ValidationMessage> Messages => messages;
+
+        public IEnumerable<ValidationMessage> Errors => messages.Where(m => m.IsError);
+
+        public IEnumerable<ValidationMessage> Warnings => messages.Where(m => !m.IsError);
+
+        public bool HasErrors => messages.Any(m => m.IsError);
+
+        /// <summary>A warning on the configuration version (no entity).</summary>
+        public void AddWarning(string message) => messages.Add(new ValidationMessage(ValidationSeverity.Warning, null, message));
+
+        /// <summary>Validates <paramref name="entity"/> in a context of this version and keeps its messages.</summary>
+        public ConfigurationVersionObjectValidationContext Validate(EntityBase entity)
+        {
+            ArgumentNullException.ThrowIfNull(entity);
+            var context = new ConfigurationVersionObjectValidationContext(entity);
+            entity.Validate(context);
+            messages.AddRange(context.Messages);
+            return context;
+        }
     }
 }

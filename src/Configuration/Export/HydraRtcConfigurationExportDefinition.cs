@@ -113,16 +113,17 @@ namespace FendaVia.Influx.Hydra.Configuration.Export
         }
 
         /// <summary>
-        /// Always returns exactly 3 values so the columns stay aligned: link id, type, and then
-        /// either the fixed value or the series ids.
+        /// Always returns exactly 4 values so the columns stay aligned: link id, type, fixed value
+        /// and series ids (one of the last two empty).
         /// </summary>
         private static List<string> GetLinesForModelForcingRuleInputBase(ModelForcingRuleBase rule)
         {
             var values = new List<string>();
-            // A missing rule gives 3 empty cells, which keeps the columns of the rest of the row
+            // A missing rule gives 4 empty cells, which keeps the columns of the rest of the row
             // in place.
             if (rule is null)
             {
+                values.Add(string.Empty);
                 values.Add(string.Empty);
                 values.Add(string.Empty);
                 values.Add(string.Empty);
