@@ -94,7 +94,17 @@ public static class ImportCommands
             model.ModelFolder = Path.GetFullPath(folder);
             output.WriteLine($"== Synchronisation of the model {model.Name} from {model.ModelFolder} ({(magesV1 ? "MagesV1" : "standard")} format, {projection})");
             var before = host.EntityStore.All.ToDictionary(e => e.Id);
-            var result = model.SynchronizeAsync(new AssetConnectorContext()).GetAwaiter().GetResult();
+            AssetProviderSynchronizationResult result;
+            try
+            {
+                result = model.SynchronizeAsync(new AssetConnectorContext()).GetAwaiter().GetResult();
+            }
+            catch (Exception e) when (e is InvalidOperationException or IOException or NotSupportedException)
+            {
+                output.WriteLine($"The synchronisation from {folder} failed: {e.Message}");
+                return 1;
+            }
+
             PrintChanges(result.AddedEntities, result.UpdatedEntities, result.DeletedEntities, before, output);
             PrintModel(host, model, output);
             output.WriteLine();

@@ -47,7 +47,17 @@ public static class RunCommand
         }
 
         var model = ImportCommands.ImportModel(host, ImportCommands.ModelNameOf(folder), folder, magesV1, output);
-        var inputs = RunInputs.Read(host, model, positional[1]);
+        RunInputs inputs;
+        try
+        {
+            inputs = RunInputs.Read(host, model, positional[1]);
+        }
+        catch (FormatException e)
+        {
+            output.WriteLine(e.Message);
+            return 1;
+        }
+
         var configuration = inputs.RunConfiguration;
         output.WriteLine($"Run inputs {positional[1]}: run configuration '{configuration.Name}' of model {model.Name} ({(model.MagesV1Model ? "MagesV1" : "standard")}), "
                          + $"hindcast {configuration.Hindcast}, forecast {configuration.Forecast}, {inputs.Entities.Count} entities stored, {inputs.Reroutings.Count} rerouting(s).");
@@ -55,7 +65,17 @@ public static class RunCommand
         var runner = CreateRunner(host);
         foreach (var timeOfForecast in times)
         {
-            var run = runner.Run(configuration, timeOfForecast);
+            HydraulicModelRun run;
+            try
+            {
+                run = runner.Run(configuration, timeOfForecast);
+            }
+            catch (Exception e) when (e is InvalidOperationException or ArgumentException or IOException or TimeoutException)
+            {
+                output.WriteLine($"The run for {timeOfForecast:yyyy-MM-dd HH:mm}Z failed: {e.GetType().Name}: {e.Message}");
+                return 1;
+            }
+
             PrintRun(run, runner.Executions.GetRecords(model).Last(), output);
             PrintResults(runner.ReadResults(configuration, run), output);
         }
