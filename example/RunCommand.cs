@@ -52,7 +52,7 @@ public static class RunCommand
         {
             inputs = RunInputs.Read(host, model, positional[1]);
         }
-        catch (FormatException e)
+        catch (Exception e) when (e is FormatException or IOException)
         {
             output.WriteLine(e.Message);
             return 1;
