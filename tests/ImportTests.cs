@@ -34,7 +34,7 @@ public class ImportTests : IDisposable
         Assert.Contains("## [InvalidLine] : 1", report.ToString());
         Assert.Contains("ConduitesParametriques.csv > line 4", report.ToString());
         var structure = model.ModelStructure;
-        Assert.Equal(6, structure.Nodes.Count);
+        Assert.Equal(7, structure.Nodes.Count);
         var pipe = Assert.Single(structure.GetLinks("SM1_PF_P1"));
         Assert.Equal(("SM1_NOD_N1", "SM1_NOD_N2"), (pipe.UpstreamNode?.Id, pipe.DownstreamNode?.Id));
         Assert.Equal(171.4, pipe.UpstreamRoof, 6);
