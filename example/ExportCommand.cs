@@ -37,11 +37,19 @@ public static class ExportCommand
             return 1;
         }
 
-        var model = ImportCommands.ImportModel(host, ImportCommands.ModelNameOf(modelFolder), modelFolder, magesV1, output);
-        RunInputs.Load(host, model, runInputFile);
+        try
+        {
+            var model = ImportCommands.ImportModel(host, ImportCommands.ModelNameOf(modelFolder), modelFolder, magesV1, output);
+            RunInputs.Load(host, model, runInputFile);
+        }
+        catch (Exception e) when (e is FormatException or InvalidOperationException or IOException or NotSupportedException)
+        {
+            output.WriteLine($"Nothing exported: {e.Message}");
+            return 1;
+        }
 
         var entities = host.EntityStore.All;
-        output.WriteLine($"== Export of the configuration ({entities.Count} entities, model {model.Name}) into {Path.GetFullPath(outFolder)}");
+        output.WriteLine($"== Export of the configuration ({entities.Count} entities) into {Path.GetFullPath(outFolder)}");
         foreach (var path in host.ExportManager.ExportToFolder(entities, outFolder))
         {
             var lines = File.ReadAllLines(path);

@@ -66,6 +66,7 @@ public static class ImportCommands
             output.WriteLine();
         }
 
+        ConfiguratorCommand.PrintHierarchy(host, output);
         return 0;
     }
 

@@ -22,6 +22,9 @@ namespace FendaVia.Influx.Configuration.Export
     /// <summary>Keeps the export definitions by name.</summary>
     public class ConfigurationExportManager : IConfigurationExportManager
     {
+        // The characters no file name may hold on the platform's systems (Windows' set, which holds Unix's '/').
+        private static readonly char[] InvalidFileNameChars = "<>:\"/\\|?*".Concat(Enumerable.Range(0, 32).Select(i => (char)i)).ToArray();
+
         private readonly Dictionary<string, IConfigurationEntityExportDefinition> definitions = new(StringComparer.Ordinal);
 
         public IReadOnlyDictionary<string, IConfigurationEntityExportDefinition> Definitions
@@ -87,9 +90,6 @@ namespace FendaVia.Influx.Configuration.Export
 
             return paths;
         }
-
-        // The characters no file name may hold on the platform's systems (Windows' set, which holds Unix's '/').
-        private static readonly char[] InvalidFileNameChars = "<>:\"/\\|?*".Concat(Enumerable.Range(0, 32).Select(i => (char)i)).ToArray();
     }
 
     /// <summary>One line of an export file: its cells.</summary>
