@@ -46,9 +46,9 @@ public class HydraValveEquipmentConstraintValidator : IConfigurationVersionValid
 		{
 			foreach (var mapping in equipmentConstraint.EquipmentConstraintHydraulicSingleElementRulesMapping)
 			{
-				// FirstOrDefault takes the first valve with this external id, so duplicate ids
-				// across models are not an error here.
-				var modelValve = modelValves.FirstOrDefault(v => v.ExternalId == mapping.ModelEntityIdentifier);
+				// Only this model's valves are searched, so the same external id in another model
+				// is not taken.
+				var modelValve = modelValves.FirstOrDefault(v => v.ModelId == model.Id && v.ExternalId == mapping.ModelEntityIdentifier);
 				// SingleOrDefault throws when two gates share a mnemonic, which stops validation
 				// instead of yielding a warning.
 				var patrimonialEntity = patrimonialEntities.SingleOrDefault(

@@ -72,6 +72,8 @@ public class ImportTests : IDisposable
 
         Assert.Contains("## [ValidFile] : 27", report.ToString());
         Assert.Contains("## [InvalidLine] : 0", report.ToString());
+        Assert.Contains("## [ValidPump] : 4", report.ToString());
+        Assert.Contains("## [ValidBranch] : 4", report.ToString());
         var structure = model.ModelStructure;
         var catchment = Assert.Single(structure.GetCatchments("SM1_BV_BV1"));
         Assert.Equal(4.82585, catchment.Location.Longitude, 4);
@@ -181,7 +183,8 @@ public class ImportTests : IDisposable
     {
         var (import, report) = Import(true,
             ("HYDRA_NOD.csv", "#VERSION;MODELE;ELEMENT;NOM;LAMBERTX;LAMBERTY;TERRAIN;SECTION;Z0;COMMENTAIRE\n1;SM1;NOD;N1;842000;6519000;10;;;\n1;SM1;NOD;N2;842100;6519000;9;;;"),
-            ("HYDRA_HY.csv", "#VERSION;MODELE;ELEMENT;NOM;NOEUD_AMONT\n1;SM1;HY;H1;N1\n1;SM1;HY;H1;N1\n1;SM1;HY;H2;N9"),
+            ("hydra_nod.csv", "#VERSION;MODELE;ELEMENT;NOM;LAMBERTX;LAMBERTY;TERRAIN;SECTION;Z0;COMMENTAIRE\n1;SM1;NOD;N2;842100;6519000;9;;;"),
+            ("HYDRA_HY.csv", "#VERSION;MODELE;ELEMENT;NOM;NOEUD_AMONT\n1;SM1;HY;H1;N1\n1;SM1;HY;H1;N1\n1;SM1;HY;H2;N9\n1;SM1;HY;H3;N2"),
             ("HYDRA_MRKP.csv", "#VERSION;MODELE;ELEMENT;NOM;NOEUD_AMONT;COMMENTAIRE\n1;SM1;MRKP;A1;N1;\n1;SM1;MRKP;A2;N1;\n1;SM1;MRKP;A3;N9;"));
 
         var nodes = import.ModelStructure;
@@ -189,8 +192,10 @@ public class ImportTests : IDisposable
         var h1 = Assert.Single(nodes.GetNodes("SM1_HY_H1"));
         Assert.Equal((NodeType.NodeObservation, 10.0, n1.Location.Longitude), (h1.Type, h1.GroundElevation, h1.Location.Longitude));
         Assert.Empty(nodes.GetNodes("SM1_HY_H2"));
+        Assert.Empty(nodes.GetNodes("SM1_HY_H3"));
         Assert.Equal("A1", n1.GetAlias());
-        Assert.Contains("## [SkippedInjectableNode] : 1", report);
+        Assert.Contains("## [SkippedInjectableNode] : 2", report);
+        Assert.Contains("Several nodes SM1_NOD_N2 match the injectable node SM1_HY_H3.", report);
         Assert.Contains("## [AliasAdded] : 1", report);
         Assert.Contains("## [SkippedAliasName] : 2", report);
         Assert.Contains("An alias has already been defined for node 'SM1_NOD_N1' : 'A1'", report);

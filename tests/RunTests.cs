@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Execution;
@@ -29,7 +30,21 @@ public class RunTests
         try
         {
             var runner = RunCommand.CreateRunner(host);
-            var run = runner.Run(inputs.RunConfiguration, Tof);
+            // The input files keep their formats under a culture with other date and time separators.
+            var culture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+            (culture.DateTimeFormat.DateSeparator, culture.DateTimeFormat.TimeSeparator) = (".", ".");
+            var previousCulture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = culture;
+            HydraulicModelRun run;
+            try
+            {
+                run = runner.Run(inputs.RunConfiguration, Tof);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = previousCulture;
+            }
+
             var results = runner.ReadResults(inputs.RunConfiguration, run);
 
             var runDirectory = run.Execution.RunDirectory;
@@ -44,6 +59,7 @@ public class RunTests
             // Rain grid: rows from the north, value scaled by 1.5; the 03:30 step takes the coarser 04:00 image.
             Assert.Contains("'2024-03-04 03:15:00'\n2 1 0.8\n1 2 0.8\n2 2 1.5\n1 3 1.5\n2 3 3.0\n'2024-03-04 03:30:00'\n1 1 1.5\n", Read("travail/2024_03_04_06h00_pluie_radar.txt"));
             Assert.Equal("*SAPP                    \n   2    1                    \n'ZONE_NORD'     1350     300     1.000     1.000\n'ZONE_SUD'     800     150     1.000     1.000\n", Read("travail/apports_temps_sec.qts"));
+            Assert.Contains("debut = 04/03/2024 06:00\n", Read("2024_03_04_06h00.cmd"));
             Assert.Contains("tsaveh = -2.000\ndate_saveh = 2024 03 04  04 00\n", Read("2024_03_04_06h00.cmd"));
             Assert.Contains("rep_ini = nul\nhas_savetr = 0\nrep_savetr = nul\ndebut_savetr = nul\nscenario_ref = REFR\n", Read("2024_03_04_06h00.cmd"));
 
@@ -167,6 +183,70 @@ public class RunTests
     }
 
     [Fact]
+    public void LevelFileFlagsVariablesWrittenByAnySubModel()
+    {
+        var store = new InMemoryEntityStore();
+        var configuration = new HydraVariableBoundaryConfiguration { ProlongationLimit = new DataProlongationLimit { Hindcast = TimeSpan.FromHours(6), Forecast = TimeSpan.FromHours(6) } };
+        store.Add(configuration);
+        var context = new BoundariesConditionsWriterContext(Tof, Start, End, new HydraulicModelStructure());
+        foreach (var (subModel, values) in new[] { ("SM1", Values((Start, 1), (Tof, 2))), ("SM2", Values((Tof, 3))) })
+        {
+            var input = new HydraulicModelElementBoundariesInput("ZCONS_" + subModel, configuration.Id, values);
+            input.AddSubModel(subModel);
+            input.AddLevelBoundaryConditionType();
+            context.Conditions.Add(input);
+        }
+
+        var result = new HydraLevelBoundaryConditionWriter(store).WriteLevelBoundariesConditions(context);
+
+        Assert.Contains("SET  ZCONS_SM1 = 1.000", result.InputContent);
+        Assert.DoesNotContain("ZCONS_SM2", result.InputContent);
+        Assert.True(result.HasAtLeastOneVariable);
+    }
+
+    [Fact]
+    public void VariableBoundaryWithoutSeriesGivesNoInput()
+    {
+        var configuration = new HydraRunConfiguration();
+        configuration.HydraVariableBoundaryConfigurations.Add(new HydraVariableBoundaryConfiguration());
+        var startInfo = new HydraModelRunStartInfo { TimeOfForecast = Tof, StartTime = Start, EndTime = End, InputTimeStep = TimeSpan.FromMinutes(30) };
+
+        Assert.Empty(new HydraBoundariesConditionsBuilder().BuildSpecificBoundariesConditions(startInfo, configuration));
+        Assert.Empty(new HydraBoundariesConditionsBuilderMagesV1(configuration).BuildLevelVariableBoundariesConditions(Start, End, Tof, TimeSpan.FromMinutes(30)));
+    }
+
+    [Fact]
+    public void AFailingPreparationScriptStopsTheRun()
+    {
+        using var host = ExampleHost.Start();
+        var folder = Directory.CreateTempSubdirectory("hydra-run-").FullName;
+        foreach (var file in Directory.GetFiles(Path.Combine(Samples, "standard"), "*", SearchOption.AllDirectories))
+        {
+            var copy = Path.Combine(folder, Path.GetRelativePath(Path.Combine(Samples, "standard"), file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy)!);
+            File.Copy(file, copy);
+        }
+
+        // The script creates the run directory, then fails before it copies the recorded results.
+        File.WriteAllText(Path.Combine(folder, "Templating", "Prepare-Folder.ps1"),
+            "param($RunNumber, $Scenario, $TemplatePath, $ModelDirectory)\nNew-Item -ItemType Directory -Force -Path (Join-Path (Join-Path $ModelDirectory $RunNumber) 'RUN') | Out-Null\nexit 3\n");
+        var name = $"Fail_{Guid.NewGuid():N}"[..20];
+        try
+        {
+            var model = ImportCommands.ImportModel(host, name, folder, false, TextWriter.Null);
+            var inputs = RunInputs.Read(host, model, Path.Combine(Samples, "standard-run.txt"));
+
+            var error = Assert.Throws<InvalidOperationException>(() => RunCommand.CreateRunner(host).Run(inputs.RunConfiguration, Tof));
+            Assert.Contains("failed with exit code 3", error.Message);
+        }
+        finally
+        {
+            Directory.Delete(folder, true);
+            Directory.Delete(Path.Combine(InfluxEnvironment.DataDirectory, "Hydra", name), true);
+        }
+    }
+
+    [Fact]
     public void VariableValuesHoldUntilTheNextChangeAndCloseWhereTheirLimitEnds()
     {
         var store = new InMemoryEntityStore();
@@ -210,11 +290,15 @@ public class RunTests
         valve.AddRoofElevation(12);
         valve.AddClearingMode(ClearingMode.DownwardClearing);
         var pump = Link("SM1", "QMP", "P2", LinkType.Pump);
+        var ended = Link("SM1", "QMV", "V3", LinkType.Valve);
         var (store, rule, context) = RuleContext(valve, new HydraValveControlRule
         {
             HindcastForcingRule = new OpeningPercentageForcingRule { LinkId = valve.Id },
             ForecastForcingRule = new AbsolutePositionForcingRule { LinkId = valve.Id },
-        }, pump);
+            ProlongationLimit = new DataProlongationLimit { Hindcast = TimeSpan.FromHours(6), Forecast = TimeSpan.FromHours(6) },
+        }, pump, ended);
+        // A link whose only period ends before the run start gets no block.
+        context.ControlRules.Add(Period(ended, ControlRuleType.Position, Start.AddHours(-3), Start.AddHours(-2), 0.5, rule));
         context.ControlRules.Add(Period(valve, ControlRuleType.Position, Start.AddHours(-1), Tof, 0.25, rule));
         context.ControlRules.Add(Period(valve, ControlRuleType.Position, Tof, Tof.AddHours(1), 11, rule));
         context.ControlRules.Add(Period(valve, ControlRuleType.Position, Tof.AddHours(1), End, 10.2, rule));
@@ -227,6 +311,7 @@ public class RunTests
                         + "IF  ( TIME GT 0.000 ) AND ( TIME LT 1.000 ) THEN ( ZS  11.000 )\n"
                         + "IF  ( TIME GT 1.000 ) THEN ( ZS  10.200 )\n\n", text);
         Assert.Contains("QMP   'P2'\nIF  ( TIME GT -1.000 ) AND ( TIME LT 0.500 ) THEN ( FQPOMP  0.400 )\n", text);
+        Assert.DoesNotContain("'V3'", text);
     }
 
     [Fact]
@@ -288,14 +373,15 @@ public class RunTests
         WriteResults(Path.Combine(res, "RUN_SM1.w15"), shortFormat, hours, 1, new[] { "n1" }, (_, h) => 1 + h);
         WriteResults(Path.Combine(res, "RUN_SM1.w14"), shortFormat, hours, 1, new[] { "N1", "X9", "P1" }, (e, h) => 10 * e + h);
         WriteResults(Path.Combine(res, "RUN_SM2.w14"), shortFormat, hours, 0, new[] { "P1" }, (_, h) => 100 + h);
-        var query = new HydraulicReadResultQuery(model, Tof, Tof.AddHours(-1), Tof.AddHours(1),
+        // The first step of the files falls before the query start.
+        var query = new HydraulicReadResultQuery(model, Tof, Tof.AddMinutes(-30), Tof.AddHours(1),
             new[] { new HydraulicReadResultQueryElement(HydraulicModelResultType.Flow, new[] { node }, new[] { pipe, otherPipe }) });
         try
         {
             var results = host.GetRunService(typeof(HydraModel)).ReadResults(new HydraRunConfiguration { Model = model, ReportStep = TimeSpan.FromMinutes(30) }, execution, query);
 
-            Assert.Equal(new[] { (pipe.Id, 19.0), (otherPipe.Id, 99.0), (node.Id, 0.0) }, results.Select(r => (r.ModelElementId, r.Values[0].Value)));
-            Assert.Equal(hours.Select(h => (Tof.AddHours(h), 1 + h)), results[2].Values.Select(v => (v.Time, v.Value)));
+            Assert.Equal(new[] { (pipe.Id, 19.5), (otherPipe.Id, 99.5), (node.Id, 0.5) }, results.Select(r => (r.ModelElementId, r.Values[0].Value)));
+            Assert.Equal(hours.Skip(1).Select(h => (Tof.AddHours(h), 1 + h)), results[2].Values.Select(v => (v.Time, v.Value)));
         }
         finally
         {

@@ -56,24 +56,27 @@ public class ValidationTests : IDisposable
         Add(host, new HydraValve { ExternalId = "V1", Parent = model, Type = ClearingMode.UpwardClearing, Invert = 10, Roof = 11 });
         Add(host, new HydraValve { ExternalId = "V2", Parent = model, Type = ClearingMode.DownwardClearing, Invert = 10, Roof = 11 });
         Add(host, new HydraValve { ExternalId = "V3", Parent = other, Type = ClearingMode.Unknown, Invert = 10, Roof = 11 });
+        Add(host, new HydraValve { ExternalId = "V1", Parent = other, Type = ClearingMode.UpwardClearing, Invert = 9, Roof = 11 });
         Add(host, new RectangularGate { Mnemonic = "G1", LowInvert = 10, OrificeHeight = 11, OpeningDirection = OpeningDirectionEnum.Up, HundredPercentOpenPosition = 11, ZeroPercentOpenPosition = 10 });
         Add(host, new RectangularGate { Mnemonic = "G2", LowInvert = 9, OrificeHeight = 12, OpeningDirection = OpeningDirectionEnum.Unknown, HundredPercentOpenPosition = 11, ZeroPercentOpenPosition = 10 });
         Add(host, Constraints(model, ("V1", "G1"), ("V2", "G3"), ("V9", "G2")));
-        Add(host, Constraints(other, ("V3", "G2")));
+        Add(host, Constraints(other, ("V3", "G2"), ("V1", "G1")));
 
         var validator = Assert.Single(host.CreateValidators());
         var context = new FendaVia.Em2s.Configuration.ConfigurationVersionValidationContext(host.EntityStore);
         validator.Validate(context);
 
         // M1: a matching valve, mappings to a missing gate or valve: nothing. M2's V3 -> G2: every
-        // property differs (an unknown clearing mode never matches), each warned once.
-        Assert.Equal(ValveWarnings, context.Messages.Select(m => m.Text));
+        // property differs (an unknown clearing mode never matches), each warned once; M2's own V1
+        // has another invert, and so closed position, than G1.
+        Assert.Equal(ValveWarnings.Append(HydraResources.ValveInvertMismatch).Append(HydraResources.ValveZeroPercentOpenPositionMismatch), context.Messages.Select(m => m.Text));
         Assert.All(context.Messages, m => Assert.Equal(ValidationSeverity.Warning, m.Severity));
     }
 
     [Theory]
     [InlineData("Basin_1", true)]
     [InlineData("1Basin", true, nameof(HydraResources.InvalidModelName))]
+    [InlineData(null, true, nameof(HydraResources.InvalidModelName))]
     [InlineData("Basin_1", false, nameof(HydraResources.ModelFolderPathError))]
     public void ModelNeedsAValidNameAndAnExistingFolder(string name, bool folderExists, params string[] expected)
     {

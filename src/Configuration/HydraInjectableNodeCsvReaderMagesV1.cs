@@ -34,10 +34,18 @@ namespace FendaVia.Influx.Hydra.Configuration
                 {
                     ModelInjectableNodeCsvLine line = lineGroup.Lines.First();
 
-                    // SingleOrDefault throws when two imported nodes share the referenced id,
-                    // which aborts the whole file instead of skipping the one line.
-                    HydraNode sameIdNode = import.Nodes.SingleOrDefault(
-                        n => n.Id == line.UpstreamNodeUniqueIdentifier);
+                    // A line whose referenced id is shared by two imported nodes is reported and
+                    // skipped.
+                    var sameIdNodes = import.Nodes.Where(n => n.Id == line.UpstreamNodeUniqueIdentifier).ToList();
+                    if (sameIdNodes.Count > 1)
+                    {
+                        this.Report(
+                            HydraImportReportMetric.SkippedInjectableNode,
+                            $"Several nodes {line.UpstreamNodeUniqueIdentifier} match the injectable node {line.UniqueIdentifier}.");
+                        continue;
+                    }
+
+                    HydraNode sameIdNode = sameIdNodes.SingleOrDefault();
 
                     if (sameIdNode == null)
                     {

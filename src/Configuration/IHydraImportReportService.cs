@@ -99,6 +99,10 @@ public enum HydraImportReportMetric
     /// </summary>
     ValidPump,
     /// <summary>
+    ///     Valid Branch.
+    /// </summary>
+    ValidBranch,
+    /// <summary>
     ///     Valid Weir.
     /// </summary>
     ValidWeir,

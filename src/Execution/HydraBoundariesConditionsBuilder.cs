@@ -51,8 +51,9 @@ namespace FendaVia.Influx.Hydra.Execution
 			HydraVariableBoundaryConfiguration boundaryConfiguration,
 			ModelInputDataQuery modelInputDataQuery)
 		{
-			// Null time series are skipped, and each remaining one gives one boundary input.
-			foreach (var component in boundaryConfiguration.HydraVariableTimeSeries.TimeSeriesCollection.SelectNonNull())
+			// A configuration without time series gives nothing; null time series are skipped, and
+			// each remaining one gives one boundary input.
+			foreach (var component in boundaryConfiguration.HydraVariableTimeSeries?.TimeSeriesCollection?.SelectNonNull() ?? Enumerable.Empty<HydraVariableBoundaryConfigurationTimeSeries>())
 			{
 				yield return ConvertTimeSeries(boundaryConfiguration, component, modelInputDataQuery);
 			}

@@ -58,9 +58,8 @@ namespace FendaVia.Influx.Hydra.Execution
             HydraVariableBoundaryConfiguration boundaryConfiguration,
             ModelInputDataQuery modelInputDataQuery)
         {
-            // HydraVariableTimeSeries is known non-null only when it passed the filter with a
-            // non-null value; a null one also passes the filter and would fail here.
-            foreach (var timeSeries in boundaryConfiguration.HydraVariableTimeSeries.TimeSeriesCollection.SelectNonNull())
+            // A null HydraVariableTimeSeries also passes the filter; it gives no time series here.
+            foreach (var timeSeries in boundaryConfiguration.HydraVariableTimeSeries?.TimeSeriesCollection?.SelectNonNull() ?? Enumerable.Empty<HydraVariableBoundaryConfigurationTimeSeries>())
             {
                 yield return ConvertTimeSeries(boundaryConfiguration, timeSeries, modelInputDataQuery);
             }

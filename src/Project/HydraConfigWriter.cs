@@ -21,10 +21,10 @@ namespace FendaVia.Influx.Hydra.Project
             ValidationHelper.IsNotNull(startInfo);
         
             AppendHeader("Commun");
-            // These date strings use the current culture, unlike numbers, which use HydraCulture.
-            AppendElement("debut", startInfo.TimeOfForecast.ToString("dd/MM/yyyy HH:mm"));
-            AppendElement("debut_separe", startInfo.TimeOfForecast.ToString("yyyy MM dd  HH mm"));
-            AppendElement("fin_separe", (startInfo.TimeOfForecast + startInfo.Forecast).ToString("yyyy MM dd  HH mm"));
+            // Dates, like numbers, are written in HydraCulture.
+            AppendElement("debut", startInfo.TimeOfForecast.ToString("dd/MM/yyyy HH:mm", Consts.HydraCulture));
+            AppendElement("debut_separe", startInfo.TimeOfForecast.ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
+            AppendElement("fin_separe", (startInfo.TimeOfForecast + startInfo.Forecast).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
             // TimeSpan values are written as decimal hours, for example a 48 hour forecast gives
             // "48.000".
             AppendElement("tfinh", startInfo.Forecast);
@@ -34,8 +34,8 @@ namespace FendaVia.Influx.Hydra.Project
             AppendElement("trstarth", -startInfo.Hindcast);
         
             AppendElement("tsaveh", startInfo.SaveTime);
-            AppendElement("date_saveh", (startInfo.TimeOfForecast + startInfo.SaveTime).ToString("yyyy MM dd  HH mm"));
-            AppendElement("date_ini", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString("yyyy MM dd  HH mm"));
+            AppendElement("date_saveh", (startInfo.TimeOfForecast + startInfo.SaveTime).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
+            AppendElement("date_ini", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
 
             AppendElement("ioption_sav", 1);
             AppendElement("time_step", runConfiguration.InputTimeStep);
@@ -74,7 +74,7 @@ namespace FendaVia.Influx.Hydra.Project
                 // The save directory name is derived from the hotstart run number, for example run
                 // 7 gives "SAVETR7".
                 AppendElement("rep_savetr", $"SAVETR{hotstart.RunNumber}");
-                AppendElement("debut_savetr", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString("yyyy MM dd  HH mm"));
+                AppendElement("debut_savetr", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
             }
             else
             {
@@ -137,7 +137,7 @@ namespace FendaVia.Influx.Hydra.Project
                 return ((TimeSpan)value).TotalHours.ToString("0.000", Consts.HydraCulture);
 
             if (value is DateTime)
-                return ((DateTime)value).ToString("dd/MM/yyyy HH:mm");
+                return ((DateTime)value).ToString("dd/MM/yyyy HH:mm", Consts.HydraCulture);
 
             return value.ToString();
         }

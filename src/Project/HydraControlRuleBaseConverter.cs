@@ -205,8 +205,9 @@ public abstract class HydraControlRuleBaseConverter
     }
 
     /// <summary>
-    /// Cuts each period to at most the limit from its own start, then moves a start before the run
-    /// start up to it; e.g. a 10 h period with a 6 h limit ends 6 h after its start.
+    /// Cuts each period to at most the limit from its own start, drops it when it then ends before
+    /// the run start, else moves a start before the run start up to it; e.g. a 10 h period with a
+    /// 6 h limit ends 6 h after its start.
     /// </summary>
     private static IEnumerable<ControlRuleBase> ApplyProlongationLimit(DateTime runStartTime, TimeSpan prolongationLimit, IEnumerable<ControlRuleBase> rules)
     {
@@ -218,6 +219,11 @@ public abstract class HydraControlRuleBaseConverter
             if (rule.EndTime - rule.StartTime > prolongationLimit)
             {
                 rule.EndTime = rule.StartTime.Add(prolongationLimit);
+            }
+
+            if (rule.EndTime < runStartTime)
+            {
+                continue;
             }
 
             if (rule.StartTime < runStartTime)

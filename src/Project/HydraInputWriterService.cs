@@ -104,12 +104,14 @@ namespace FendaVia.Influx.Hydra.Project
                 UseShellExecute = false
             };
             
-            // The method blocks until the script ends; its exit code is not checked, so a failed
-            // copy shows up only later, for example when the run directory turns out to be
-            // missing.
+            // The method blocks until the script ends; a script that fails stops the run.
             using (var process = Process.Start(startInfo))
             {
                 process.WaitForExit();
+                if (process.ExitCode != 0)
+                {
+                    throw new InvalidOperationException($"The preparation script {scriptPath} failed with exit code {process.ExitCode}.");
+                }
             }
         }
 

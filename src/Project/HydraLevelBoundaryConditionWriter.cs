@@ -53,9 +53,8 @@ namespace FendaVia.Influx.Hydra.Project
                 IEnumerable<HydraulicModelElementBoundariesInput> variables = item.Value.Where(c => c.HasLevelBoundaryConditionType());
                 if (variables.Any())
                 {
-                    // This assignment overwrites rather than ORs, so the result only reflects the
-                    // last sub-model that had variable conditions.
-                    result.HasAtLeastOneVariable = AppendVariablesBoundariesConditions(
+                    // Any sub-model that wrote variable rules sets the flag.
+                    result.HasAtLeastOneVariable |= AppendVariablesBoundariesConditions(
                         builder, context.TimeOfForecast, context.StartTime, context.EndTime, variables);
                 }
 

@@ -185,9 +185,9 @@ namespace FendaVia.Influx.Hydra.Project
 				// The time value is added as hours, despite its name.
 				var time = query.TimeOfForecast.AddHours(timeInMinute).TruncateMillisecond();
 
-				// Reading stops at the first step outside the query window, so an early step
-				// before StartTime ends the read with no results.
-				if ((time < query.StartTime) || (time > query.EndTime))
+				// Reading stops at the first step after the query window; a step before StartTime
+				// is read but gives no results.
+				if (time > query.EndTime)
 					break;
 
 				// Skip unknown chars
@@ -224,7 +224,7 @@ namespace FendaVia.Influx.Hydra.Project
 					// queried, so this lookup never misses for an index below the element count.
 					var resultId = resultIds[element];
 
-					if (!string.IsNullOrEmpty(resultId))
+					if (!string.IsNullOrEmpty(resultId) && time >= query.StartTime)
 						yield return new HydraRunElementResult(resultId, time, q, y, c1, c2);
 				}
 			}

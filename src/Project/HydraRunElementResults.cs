@@ -48,9 +48,10 @@ namespace FendaVia.Influx.Hydra.Project
 			if (!results.ContainsKey(result.ElementIdentifier))
 				results.TryAdd(result.ElementIdentifier, new List<HydraRunElementResult>());
 
-			// The per-element List is not thread-safe; concurrent adds for the same identifier
-			// from parallel files could interleave.
-			results[result.ElementIdentifier].Add(result);
+			// The per-element List is not thread-safe, so adds from parallel files take its lock.
+			var elementResults = results[result.ElementIdentifier];
+			lock (elementResults)
+				elementResults.Add(result);
 		}
 
 		/// <summary>

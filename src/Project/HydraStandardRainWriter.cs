@@ -49,12 +49,12 @@ namespace FendaVia.Influx.Hydra.Project
                 // has no gaps.
                 if (timeValue.IsEmpty)
                 {
-                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss") + ";" + 0.ToString("F3", Consts.HydraCulture));
+                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture) + ";" + 0.ToString("F3", Consts.HydraCulture));
                 }
                 else
                 {
                     var v = timeValue.Value.ToString("F3", Consts.HydraCulture);
-                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss") + ";" + v);
+                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture) + ";" + v);
                 }
             }
         }

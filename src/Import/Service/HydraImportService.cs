@@ -130,8 +130,7 @@ public class HydraImportService : IHydraModelImportService
         // the volume is already set when the branches are returned.
         FillMaximumStorageVolume(branches, modelObjects);
 
-        // The branch count is reported under the ValidPump metric.
-        Report(HydraImportReportMetric.ValidPump, branches.Count());
+        Report(HydraImportReportMetric.ValidBranch, branches.Count());
 
         return branches;
     }

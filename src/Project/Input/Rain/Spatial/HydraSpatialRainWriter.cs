@@ -66,15 +66,14 @@ namespace FendaVia.Influx.Hydra.Project.Input.Rain.Spatial
 			double dataScale,
 			bool magesV1Model)
 		{
-			// The culture is used only for values; the timestamp uses the current culture's
-			// ToString.
+			// The culture is used for the timestamp and the values.
 			var culture = Consts.HydraCulture;
 
 			// Time format
 			var timeFormat = magesV1Model ? "dd/MM/yyyy HH:mm" : "yyyy-MM-dd HH:mm:ss";
 
 			// Step time
-			output.WriteLine("'" + timeValue.Time.ToString(timeFormat) + "'");
+			output.WriteLine("'" + timeValue.Time.ToString(timeFormat, culture) + "'");
 
 			// An empty step still writes its timestamp line, so the simulator sees every step.
 			if (timeValue.IsEmpty)
