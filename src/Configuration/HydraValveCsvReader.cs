@@ -1,92 +1,71 @@
+using System.ComponentModel.DataAnnotations;
 using FendaVia.Em2s;
 using ClearingMode = FendaVia.Influx.Hydra.Entities.ClearingMode;
 using FendaVia.Influx.Hydra.Project;
 using FendaVia.Influx.Spatial;
-using System;
-using System.Collections.Generic;
-using System.ComponentModel.DataAnnotations;
-using System.IO;
-using System.Linq;
 
-namespace FendaVia.Influx.Hydra.Configuration
+namespace FendaVia.Influx.Hydra.Configuration;
+
+/// <summary>
+/// Reads simple valves laid out as links, with both node ends and no regulation mode.
+/// </summary>
+public class HydraValveCsvReader : HydraObjectCsvReader
 {
-    /// <summary>
-    /// Builds valves without regulation; height is derived from roof minus invert.
-    /// </summary>
-    public class HydraValveCsvReaderMagesV1 : HydraObjectCsvReaderMagesV1
+    public HydraValveCsvReader(IList<FileHeader> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService)
+        : base(supportedFileHeaders, reportingService, normalizationService)
     {
-        public HydraValveCsvReaderMagesV1(IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService)
-            : base(supportedFileHeaders, reportingService, normalizationService)
-        {
-        }
-
-        public override void Process(FileInfo[] files, HydraModelImport import, ProjectionSystem projection = null)
-        {
-            List<HydraValve> links = new List<HydraValve>();
-
-            foreach (FileInfo file in files.Where(f => IsFileSupported(f.Name)))
-            {
-                IList<ModelNonRegulatedValveCsvLine> lines = ProcessFile<ModelNonRegulatedValveCsvLine>(file);
-
-                foreach (HydraObjectCsvLineGroupMagesV1<ModelNonRegulatedValveCsvLine> groupedLines in GroupLines(lines))
-                {
-                    var refline = groupedLines.Lines.First();
-                    // Throws for any type other than "1" or "2", which stops the whole import.
-                    ClearingMode clearingmode = HydraValveTypeParserMagesV1.Parse(refline.Type);
-
-                    HydraValve valve = new HydraValve
-                    {
-                        Id = refline.UniqueIdentifier,
-                        UpstreamNodeId = refline.UpstreamNodeUniqueIdentifier,
-                        DownstreamNodeId = refline.DownstreamNodeUniqueIdentifier,
-                        Roof = refline.RoofElevation,
-                        Invert = refline.InvertElevation,
-                        Height = Math.Round(refline.RoofElevation - refline.InvertElevation, 5),
-                        Width = refline.Width,
-                        ValveType = clearingmode,
-                    };
-                    valve.AddCommonExtendedProperties((ModelObjectBaseCsvLineMagesV1)refline);
-                    valve.AddValveCommonExtendedProperties();
-
-                    links.Add(valve);
-                }
-            }
-
-            Report(HydraImportReportMetric.FoundValve, links.Count);
-
-            import.Links.AddRange(links);
-        }
-
-        private class ModelNonRegulatedValveCsvLine : ModelValveCsvLineMagesV1
-        {
-            [HydraFieldColumnLabelAttributeMagesV1("VOUTE")]
-            [Required]
-            public double RoofElevation { get; set; }
-        }
     }
 
-    /// <summary>
-    /// Maps a type code to a clearing direction; only the exact strings "1" and "2" are accepted,
-    /// with no trimming.
-    /// </summary>
-    public static class HydraValveTypeParserMagesV1
+    public override void Process(FileInfo[] files, HydraModelImport import, ProjectionSystem? projection = null)
     {
-        /// <summary>
-        /// Throws InvalidOperationException for null, empty or any other value.
-        /// </summary>
-        public static ClearingMode Parse(string value)
+        var valves = new List<HydraValve>();
+        foreach (var file in files.Where(f => IsFileSupported(f.Name)))
         {
-            if (value == "1")
+            var lines = ProcessFile<ModelValveCsvLine>(file);
+            var groups = GroupLines(lines);
+            foreach (var group in groups)
             {
-                return ClearingMode.DownwardClearing;
-            }
+                // Later rows of a group are ignored, so they are assumed to repeat the first.
+                var line = group.Lines.First();
 
-            if (value == "2")
-            {
-                return ClearingMode.UpwardClearing;
-            }
+                var type = HydraValveTypeParser.Parse(line.Type);
 
-            throw new InvalidOperationException("Unknown valve type " + value);
+                var valve = new HydraValve
+                {
+                    Id = line.UniqueIdentifier,
+                    UpstreamNodeId = line.UpstreamNodeUniqueIdentifier,
+                    DownstreamNodeId = line.DownstreamNodeUniqueIdentifier,
+                    Roof = line.RoofElevation,
+                    Invert = line.InvertElevation,
+                    Height = Math.Round(line.RoofElevation - line.InvertElevation, 5),
+                    Width = line.Width,
+                    ValveType = type,
+                };
+                valve.AddCommonExtendedProperties(line);
+                valve.AddValveCommonExtendedProperties();
+
+                valves.Add(valve);
+            }
         }
+
+        Report(HydraImportReportMetric.FoundValve, valves.Count);
+        import.Links.AddRange(valves);
+    }
+}
+
+/// <summary>
+/// Maps the action mode column to a clearing direction, shared by all valve readers.
+/// </summary>
+public static class HydraValveTypeParser
+{
+    public static ClearingMode Parse(string value)
+    {
+        if (value == "1")
+            return ClearingMode.DownwardClearing;
+        if (value == "2")
+            return ClearingMode.UpwardClearing;
+        // Unknown values throw instead of defaulting, so a bad row stops the whole import.
+        // Matching is exact, so " 1" with a leading space is rejected.
+        throw new InvalidOperationException("Unknown valve type " + value);
     }
 }
