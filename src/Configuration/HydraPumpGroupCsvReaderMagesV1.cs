@@ -43,7 +43,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                         UpstreamNodeId = refline.UpstreamNodeUniqueIdentifier,
                         DownstreamNodeId = refline.DownstreamNodeUniqueIdentifier,
                     };
-                    pump.AddCommonExtendedProperties((ModelObjectBaseCsvLineMagesV1)refline);
+                    pump.AddCommonExtendedProperties(refline);
                     pump.AddPumpMaxFlow(maxflow);
 
                     links.Add(pump);

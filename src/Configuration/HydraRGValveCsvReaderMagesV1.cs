@@ -43,7 +43,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                         Width = refline.Width,
                         ValveType = HydraValveTypeParserMagesV1.Parse(refline.Type)
                     };
-                    valve.AddCommonExtendedProperties((ModelObjectBaseCsvLineMagesV1)refline);
+                    valve.AddCommonExtendedProperties(refline);
                     valve.AddValveCommonExtendedProperties();
                     valve.AddRegulationMode(HydraRegulationModeParser.Parse(refline.RegulationMode));
 

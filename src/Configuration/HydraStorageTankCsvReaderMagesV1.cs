@@ -58,7 +58,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                         MaxVolume = ComputeVolumeMax(groupedLines),
                         Location = node.Location,
                     };
-                    tank.AddCommonExtendedProperties((ModelObjectBaseCsvLineMagesV1)refline);
+                    tank.AddCommonExtendedProperties(refline);
 
                     tanks.Add(tank);
                 }

@@ -39,7 +39,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                         UpstreamNodeId = refline.UpstreamNodeUniqueIdentifier,
                         DownstreamNodeId = refline.DownstreamNodeUniqueIdentifier,
                     };
-                    weir.AddCommonExtendedProperties((ModelObjectBaseCsvLineMagesV1)refline);
+                    weir.AddCommonExtendedProperties(refline);
 
                     links.Add(weir);
                 }
