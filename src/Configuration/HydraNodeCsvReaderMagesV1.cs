@@ -55,12 +55,10 @@ namespace FendaVia.Influx.Hydra.Configuration
                     // are used. Groups are built per file, so the same identifier in two files
                     // yields two nodes.
                     ModelNodeCsvLine line = lineGroup.Lines.First();
-                    System.ValueTuple<double, double>
-                        positionInputValue = (line.HorizontalValue, line.VerticalValue);
                     // The two file coordinates are passed to the projection in the order of the
                     // horizontal and then vertical column.
                     Location projectedPosition =
-                        projection.ConvertToWgs(positionInputValue.Item1, positionInputValue.Item2);
+                        projection.ConvertToWgs(line.HorizontalValue, line.VerticalValue);
                     
                     HydraNode node = new HydraNode()
                     {
