@@ -30,7 +30,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                 foreach (HydraObjectCsvLineGroupMagesV1<ModelRgValveCsvLine> groupedLines in GroupLines(lines))
                 {
                     var refline = groupedLines.Lines.First();
-                    var valvetyperaw = HydraValveTypeParserMagesV1.Parse(refline.Type);
+                    var valveType = HydraValveTypeParserMagesV1.Parse(refline.Type);
 
                     HydraValve valve = new HydraValve
                     {
@@ -41,7 +41,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                         Invert = refline.InvertElevation,
                         Height = Math.Round(refline.RoofElevation - refline.InvertElevation, 5),
                         Width = refline.Width,
-                        ValveType = HydraValveTypeParserMagesV1.Parse(refline.Type)
+                        ValveType = valveType
                     };
                     valve.AddCommonExtendedProperties(refline);
                     valve.AddValveCommonExtendedProperties();
