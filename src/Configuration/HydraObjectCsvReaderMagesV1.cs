@@ -28,10 +28,10 @@ namespace FendaVia.Influx.Hydra.Configuration
 
         public HydraObjectCsvReaderMagesV1(IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService)
         {
-            ValidationHelper.IsNotNull(supportedFileHeaders, null);
-            ValidationHelper.AllItemsAreNotNull(supportedFileHeaders, null);
-            ValidationHelper.IsNotNull(reportingService, null);
-            ValidationHelper.IsNotNull(normalizationService, null);
+            ValidationHelper.IsNotNull(supportedFileHeaders);
+            ValidationHelper.AllItemsAreNotNull(supportedFileHeaders);
+            ValidationHelper.IsNotNull(reportingService);
+            ValidationHelper.IsNotNull(normalizationService);
 
             this.SupportedFilesAndHeaders = supportedFileHeaders;
             this.reportingService = reportingService;

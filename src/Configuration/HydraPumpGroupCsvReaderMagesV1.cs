@@ -62,8 +62,8 @@ namespace FendaVia.Influx.Hydra.Configuration
         /// </summary>
         private double ComputeMaxFlow(IEnumerable<ModelPumpGroupCsvLine> lines)
         {
-            lines.IsNotNull(null);
-            lines.AllItemsAreNotNull(null);
+            lines.IsNotNull();
+            lines.AllItemsAreNotNull();
 
             return lines.GroupBy(l => l.PumpIndex).Sum(g => g.Max(l => l.Flow));
         }
