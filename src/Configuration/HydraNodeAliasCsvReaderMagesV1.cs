@@ -27,12 +27,12 @@ namespace FendaVia.Influx.Hydra.Configuration
 
             foreach (var file in files.Where(f => this.IsFileSupported(f.Name)))
             {
-                var lines = this.ProcessFile<ModelInjectableNodeCsvLine>(file);
+                var lines = this.ProcessFile<ModelNodeAliasCsvLine>(file);
                 var lineGroups = this.GroupLines(lines);
 
                 foreach (var lineGroup in lineGroups)
                 {
-                    ModelInjectableNodeCsvLine line = lineGroup.Lines.First();
+                    ModelNodeAliasCsvLine line = lineGroup.Lines.First();
 
                     string alias = line.Name;
 
@@ -100,7 +100,7 @@ namespace FendaVia.Influx.Hydra.Configuration
             this.Report(HydraImportReportMetric.AliasAdded, addedAliases);
         }
 
-        private class ModelInjectableNodeCsvLine : ModelObjectBaseCsvLineMagesV1
+        private class ModelNodeAliasCsvLine : ModelObjectBaseCsvLineMagesV1
         {
             [HydraFieldColumnLabelAttributeMagesV1("NOEUD_AMONT", true)]
             [Required]
