@@ -233,8 +233,8 @@ public abstract class HydraObjectCsvReader
     {
         var fields = new List<HydraFieldInfo>();
 
-        var propertyAttributes = type.GetProperties();
-        foreach (var columnProperty in propertyAttributes)
+        var properties = type.GetProperties();
+        foreach (var columnProperty in properties)
         {
             if (Attribute.IsDefined(columnProperty, typeof(HydraFieldColumnLabelAttribute), true))
             {

@@ -86,9 +86,9 @@ public class HydraStorageTankCsvReader : HydraObjectCsvReader
         // A group with a single row gives zero, because the loop needs at least two rows.
         for (var i = group.Lines.Count() - 1; i > 0; i--)
         {
-            var line1 = group.Lines.ElementAt(i);
-            var line2 = group.Lines.ElementAt(i - 1);
-            volumeMax += (line1.Level - line2.Level) * line1.Surface;
+            var currentLine = group.Lines.ElementAt(i);
+            var previousLine = group.Lines.ElementAt(i - 1);
+            volumeMax += (currentLine.Level - previousLine.Level) * currentLine.Surface;
         }
 
         // The result is rounded to 5 decimals, which trims floating noise from the summed

@@ -44,9 +44,9 @@ namespace FendaVia.Influx.Hydra.Configuration
             normalizationService = new HydraNormalizationService();
 
             var readerProvider = new HydraCsvReaderProvider(this.reportingService, this.normalizationService);
-            var supportedReaders = new HydraCsvReaderProviderMagesV1(this.reportingService, this.normalizationService);
+            var readerProviderMagesV1 = new HydraCsvReaderProviderMagesV1(this.reportingService, this.normalizationService);
 
-            this.modelImportService = new HydraImportService(this.reportingService, readerProvider, supportedReaders);
+            this.modelImportService = new HydraImportService(this.reportingService, readerProvider, readerProviderMagesV1);
             this.persistenceService = new HydraImportPersistenceService(this.reportingService);
         }
 

@@ -37,14 +37,14 @@ internal class HydraVariableConditionalTimeSeriesExportDefinition : IConfigurati
     {
         // OfType drops entities of other types and null entries, so a mixed collection can be
         // passed in.
-        var vargradCond = entities.OfType<HydraVariableBoundaryConfiguration>();
+        var configurations = entities.OfType<HydraVariableBoundaryConfiguration>();
 
         // The header always comes first, so a file with no matching entities still holds exactly
         // one header line.
         var export = new List<ConfigurationExportLine> { GetHeader() };
 
         // Lines keep entity order, then series order, then input order.
-        export.AddRange(vargradCond.SelectMany(GetExportLines));
+        export.AddRange(configurations.SelectMany(GetExportLines));
         // Everything goes into a single export file named by FileName.
         return new List<ConfigurationExport> { new(export, FileName) };
     }
