@@ -240,8 +240,7 @@ public abstract class HydraObjectCsvReader
             {
                 var hydraInfoAttr = columnProperty.GetCustomAttribute<HydraFieldColumnLabelAttribute>();
                 var isRequiredAttr = columnProperty.GetCustomAttribute<RequiredAttribute>();
-                var fieldAttr = new HydraFieldInfo(hydraInfoAttr!.ColumnLabel.Trim(), isRequiredAttr != null, columnProperty, hydraInfoAttr.Normalize);
-                fields.Add(fieldAttr);
+                fields.Add(new HydraFieldInfo(hydraInfoAttr!.ColumnLabel.Trim(), isRequiredAttr != null, columnProperty, hydraInfoAttr.Normalize));
             }
         }
 
