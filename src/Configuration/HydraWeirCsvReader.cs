@@ -26,7 +26,7 @@ namespace FendaVia.Influx.Hydra.Configuration
         {
             List<HydraWeir> hydraWeirs = new();
 
-            foreach (var currentFile in files.Where((FileInfo f) => IsFileSupported(f.Name)))
+            foreach (var currentFile in files.Where(f => IsFileSupported(f.Name)))
             {
                 // Only files whose name passes IsFileSupported are parsed, so any other exports in
                 // the set are ignored.
