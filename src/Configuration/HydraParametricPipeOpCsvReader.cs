@@ -51,8 +51,8 @@ public class HydraParametricPipeOpCsvReader : HydraObjectCsvReader
                     Length = line.Length,
                     UpstreamInvert = line.UpstreamInvert,
                     DownstreamInvert = line.DownstreamInvert,
-                    UpstreamRoof = Math.Round(line.UpstreamInvert + section.Invert, 5),
-                    DownstreamRoof = Math.Round(line.DownstreamInvert + section.Invert, 5),
+                    UpstreamRoof = Math.Round(line.UpstreamInvert + section.Invert, Consts.RoundPrecision),
+                    DownstreamRoof = Math.Round(line.DownstreamInvert + section.Invert, Consts.RoundPrecision),
                     Volume = line.Volume,
                 };
                 link.AddCommonExtendedProperties(line);

@@ -39,7 +39,7 @@ public class HydraPipeWithoutPressureCsvReader : HydraObjectCsvReader
                 link.AddCommonExtendedProperties(line);
                 // The pipe type tag is what tells these conduits apart from the section-based
                 // pipes in the shared link list.
-                link.AddPipeType("PipeWithoutPressure");
+                link.AddPipeType(Consts.ExtendedPropertyHydraPipeWithoutPressure);
                 links.Add(link);
             }
         }

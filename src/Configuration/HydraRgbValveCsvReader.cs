@@ -36,7 +36,7 @@ public class HydraRgbValveCsvReader : HydraObjectCsvReader
                     Invert = line.InvertElevation,
                     Width = line.Width,
                     ValveType = HydraValveTypeParser.Parse(line.Type),
-                    Height = Math.Round(line.RoofElevation - line.InvertElevation, 5),
+                    Height = Math.Round(line.RoofElevation - line.InvertElevation, Consts.RoundPrecision),
                 };
                 valve.AddCommonExtendedProperties(line);
                 valve.AddValveCommonExtendedProperties();
@@ -69,7 +69,7 @@ public class HydraRgbValveCsvReader : HydraObjectCsvReader
         /// The reference comes from the node column with the "NOD" kind, so it can match node
         /// identifiers built the same way.
         /// </summary>
-        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, "NOD");
+        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, Consts.GenericNodTypeName);
 
         // Largeur vanne (m)
         [HydraFieldColumnLabel("Largeur vanne (m)", false)]

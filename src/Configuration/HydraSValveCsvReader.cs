@@ -37,7 +37,7 @@ public class HydraSValveCsvReader : HydraObjectCsvReader
                     UpstreamNodeId = line.UpstreamNodeUniqueIdentifier,
                     Roof = line.RoofElevation,
                     Invert = line.InvertElevation,
-                    Height = Math.Round(line.RoofElevation - line.InvertElevation, 5),
+                    Height = Math.Round(line.RoofElevation - line.InvertElevation, Consts.RoundPrecision),
                     Width = line.Width,
                     ValveType = type,
                 };
@@ -69,7 +69,7 @@ public class HydraSValveCsvReader : HydraObjectCsvReader
         /// This resolves the node column to a unique identifier with the "NOD" kind. The column is
         /// not marked required.
         /// </summary>
-        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, "NOD");
+        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, Consts.GenericNodTypeName);
 
         // Largeur
         [HydraFieldColumnLabel("Largeur", false)]

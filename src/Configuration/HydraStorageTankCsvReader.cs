@@ -93,7 +93,7 @@ public class HydraStorageTankCsvReader : HydraObjectCsvReader
 
         // The result is rounded to 5 decimals, which trims floating noise from the summed
         // products.
-        return Math.Round(volumeMax, 5);
+        return Math.Round(volumeMax, Consts.RoundPrecision);
     }
 
     #region Nested type: ModelStorageTankCsvLine
@@ -110,7 +110,7 @@ public class HydraStorageTankCsvReader : HydraObjectCsvReader
         [Required]
         public string UpstreamNode { get; set; }
 
-        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, "NOD");
+        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, Consts.GenericNodTypeName);
 
         // Cote d'eau (m)
         [HydraFieldColumnLabel("Cote d eau (m)", false)]

@@ -23,8 +23,8 @@ namespace FendaVia.Influx.Hydra.Configuration
         /// End nodes are always prefixed with "NOD", whatever the element type of this row, so they
         /// match the identifiers built for node rows.
         /// </summary>
-        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, "NOD");
+        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, Consts.GenericNodTypeName);
 
-        public string DownstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(DownstreamNode, "NOD");
+        public string DownstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(DownstreamNode, Consts.GenericNodTypeName);
     }
 }
