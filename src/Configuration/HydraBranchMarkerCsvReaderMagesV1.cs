@@ -110,6 +110,6 @@ public class HydraBranchMarkerCsvReaderMagesV1 : HydraObjectCsvReaderMagesV1
         [Required]
         public string UpstreamNode { get; set; }
 
-        public string UpstreamNodeUniqueIdentifier => this.GetReferencedUniqueIdentifierFromName(this.UpstreamNode, "NOD");
+        public string UpstreamNodeUniqueIdentifier => this.GetReferencedUniqueIdentifierFromName(this.UpstreamNode, Consts.GenericNodTypeName);
     }
 }

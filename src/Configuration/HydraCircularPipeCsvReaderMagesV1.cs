@@ -57,9 +57,9 @@ public class HydraCircularPipeCsvReaderMagesV1 : HydraObjectCsvReaderMagesV1
                     Length = line.Length,
                     UpstreamInvert = line.UpstreamInvert,
                     DownstreamInvert = line.DownstreamInvert,
-                    UpstreamRoof = Math.Round(line.UpstreamInvert + height, 5),
-                    DownstreamRoof = Math.Round(line.DownstreamInvert + height, 5),
-                    Volume = Math.Round(area * line.Length, 5),
+                    UpstreamRoof = Math.Round(line.UpstreamInvert + height, Consts.RoundPrecision),
+                    DownstreamRoof = Math.Round(line.DownstreamInvert + height, Consts.RoundPrecision),
+                    Volume = Math.Round(area * line.Length, Consts.RoundPrecision),
                 };
 
                 link.AddCommonExtendedProperties(line);

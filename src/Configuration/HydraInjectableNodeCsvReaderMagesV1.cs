@@ -90,7 +90,7 @@ namespace FendaVia.Influx.Hydra.Configuration
             [Required]
             public string UpstreamNode { get; set; }
 
-            public string UpstreamNodeUniqueIdentifier => this.GetReferencedUniqueIdentifierFromName(UpstreamNode, "NOD");
+            public string UpstreamNodeUniqueIdentifier => this.GetReferencedUniqueIdentifierFromName(UpstreamNode, Consts.GenericNodTypeName);
         }
     }
 }

@@ -55,8 +55,8 @@ namespace FendaVia.Influx.Hydra.Configuration
                         Length = line.Length,
                         UpstreamInvert = line.UpstreamInvert,
                         DownstreamInvert = line.DownstreamInvert,
-                        UpstreamRoof = Math.Round(line.UpstreamInvert + section.Invert, 5),
-                        DownstreamRoof = Math.Round(line.DownstreamInvert + section.Invert, 5),
+                        UpstreamRoof = Math.Round(line.UpstreamInvert + section.Invert, Consts.RoundPrecision),
+                        DownstreamRoof = Math.Round(line.DownstreamInvert + section.Invert, Consts.RoundPrecision),
                     };
 
                     link.AddCommonExtendedProperties(line);

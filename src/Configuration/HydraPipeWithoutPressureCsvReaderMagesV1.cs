@@ -39,7 +39,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                     link.AddCommonExtendedProperties(line);
                     // This marks the link apart from other pipe links that share the same Pipe
                     // type.
-                    link.AddPipeType("PipeWithoutPressure");
+                    link.AddPipeType(Consts.ExtendedPropertyHydraPipeWithoutPressure);
                     links.Add(link);
                 }
             }

@@ -39,7 +39,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                         DownstreamNodeId = refline.DownstreamNodeUniqueIdentifier,
                         Roof = refline.RoofElevation,
                         Invert = refline.InvertElevation,
-                        Height = Math.Round(refline.RoofElevation - refline.InvertElevation, 5),
+                        Height = Math.Round(refline.RoofElevation - refline.InvertElevation, Consts.RoundPrecision),
                         Width = refline.Width,
                         ValveType = valveType
                     };

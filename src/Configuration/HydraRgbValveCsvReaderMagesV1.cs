@@ -36,7 +36,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                         Id = refline.UniqueIdentifier,
                         UpstreamNodeId = refline.UpstreamNodeUniqueIdentifier,
                         DownstreamNodeId = refline.DownstreamNodeUniqueIdentifier,
-                        Roof = Math.Round((refline.InvertElevation + refline.MaxOpening), 5),
+                        Roof = Math.Round((refline.InvertElevation + refline.MaxOpening), Consts.RoundPrecision),
                         Invert = refline.InvertElevation,
                         Height = refline.MaxOpening,
                         Width = refline.Width,

@@ -85,7 +85,7 @@ namespace FendaVia.Influx.Hydra.Configuration
                 maxVolume += ((currentLine.Level - previousLine.Level) * currentLine.Surface);
             }
 
-            return Math.Round(maxVolume, 5);
+            return Math.Round(maxVolume, Consts.RoundPrecision);
         }
 
         private class ModelStorageTankCsvLine : ModelObjectBaseCsvLineMagesV1
@@ -93,7 +93,7 @@ namespace FendaVia.Influx.Hydra.Configuration
             [HydraFieldColumnLabelAttributeMagesV1("NOEUD_AMONT", true)]
             [Required]
             public string UpstreamNode { get; set; }
-            public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, "NOD");
+            public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, Consts.GenericNodTypeName);
 
             [HydraFieldColumnLabelAttributeMagesV1("COTE")]
             [Required]

@@ -37,7 +37,7 @@ public class HydraValveCsvReader : HydraObjectCsvReader
                     DownstreamNodeId = line.DownstreamNodeUniqueIdentifier,
                     Roof = line.RoofElevation,
                     Invert = line.InvertElevation,
-                    Height = Math.Round(line.RoofElevation - line.InvertElevation, 5),
+                    Height = Math.Round(line.RoofElevation - line.InvertElevation, Consts.RoundPrecision),
                     Width = line.Width,
                     ValveType = type,
                 };

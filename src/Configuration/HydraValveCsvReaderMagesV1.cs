@@ -41,11 +41,11 @@ namespace FendaVia.Influx.Hydra.Configuration
                         DownstreamNodeId = refline.DownstreamNodeUniqueIdentifier,
                         Roof = refline.RoofElevation,
                         Invert = refline.InvertElevation,
-                        Height = Math.Round(refline.RoofElevation - refline.InvertElevation, 5),
+                        Height = Math.Round(refline.RoofElevation - refline.InvertElevation, Consts.RoundPrecision),
                         Width = refline.Width,
                         ValveType = clearingmode,
                     };
-                    valve.AddCommonExtendedProperties((ModelObjectBaseCsvLineMagesV1)refline);
+                    valve.AddCommonExtendedProperties(refline);
                     valve.AddValveCommonExtendedProperties();
 
                     links.Add(valve);

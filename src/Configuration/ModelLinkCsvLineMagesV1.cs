@@ -17,8 +17,8 @@ namespace FendaVia.Influx.Hydra.Configuration
         /// Names are turned into node identifiers with the "NOD" prefix so that they match node
         /// Ids.
         /// </summary>
-        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, "NOD");
+        public string UpstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(UpstreamNode, Consts.GenericNodTypeName);
 
-        public string DownstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(DownstreamNode, "NOD");
+        public string DownstreamNodeUniqueIdentifier => GetReferencedUniqueIdentifierFromName(DownstreamNode, Consts.GenericNodTypeName);
     }
 }
