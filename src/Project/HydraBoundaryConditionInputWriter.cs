@@ -27,7 +27,7 @@ namespace FendaVia.Influx.Hydra.Project
             // returns.
             using var streamWriter =
                 new StreamWriter(Path.Combine(context.ModelExecution.RunDirectory,
-                        "VariablesProcedes.dat"), false);
+                        Consts.BoundaryConditionsFileName), false);
             var boundariesConditionsWriterContext =
                 new BoundariesConditionsWriterContext(context.RunStartInfo, context.Model);
             // The specific boundaries must be added before the writer is called, because the

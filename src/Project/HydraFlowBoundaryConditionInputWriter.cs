@@ -18,7 +18,7 @@ namespace FendaVia.Influx.Hydra.Project
             // The file is overwritten on each run, not appended to.
             using (StreamWriter fs =
                    new StreamWriter(
-                       Path.Combine(context.ModelExecution.RunDirectory, "F_HY.txt"),
+                       Path.Combine(context.ModelExecution.RunDirectory, Consts.FlowBoundariesConditionsFileName),
                        false))
             {
                 // Only flow boundaries go into this context; level boundaries are written

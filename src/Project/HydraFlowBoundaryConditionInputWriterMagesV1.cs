@@ -35,7 +35,7 @@ namespace FendaVia.Influx.Hydra.Project
         {
             // The file is overwritten on each run. Note that the summary says "meds" while the
             // actual file name is "mesd.txt".
-            using (StreamWriter medsFile = new StreamWriter(Path.Combine(context.ModelExecution.RunDirectory, "mesd.txt"), false))
+            using (StreamWriter medsFile = new StreamWriter(Path.Combine(context.ModelExecution.RunDirectory, Consts.FlowBoundariesConditionsFileNameMagesV1), false))
             {
 
                

@@ -18,7 +18,7 @@ namespace FendaVia.Influx.Hydra.Project
             // The file is overwritten on each run, not appended to.
             using (StreamWriter fs =
                    new StreamWriter(
-                       Path.Combine(context.ModelExecution.RunDirectory, "Niveaux.ZCRU"),
+                       Path.Combine(context.ModelExecution.RunDirectory, Consts.LevelBoundariesConditionsFileName),
                        false))
             {
                 var conditionContext = new BoundariesConditionsWriterContext(context.RunStartInfo, context.Model);
