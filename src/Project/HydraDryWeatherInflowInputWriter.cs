@@ -35,7 +35,7 @@ public class HydraDryWeatherInflowInputWriter : IHydraDryWeatherInflowInputWrite
         ValidationHelper.IsNotNull(context.RunStartInfo);
         
         // The "travail" folder must already exist; the service creates it before this writer runs.
-        var fileName = Path.Combine(Path.Combine(context.ModelExecution.RunDirectory, "travail"), Consts.DryWeatherInflowFilename);
+        var fileName = Path.Combine(Path.Combine(context.ModelExecution.RunDirectory, ExecutionConsts.WorkingDirectoryName), Consts.DryWeatherInflowFilename);
         Trace.TraceInformation("Generating dry weather inflow '" + fileName + "'...");
 
         // Passing false overwrites any file already written for this run.

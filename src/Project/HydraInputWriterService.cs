@@ -124,10 +124,10 @@ namespace FendaVia.Influx.Hydra.Project
             }
             
             // Working directory
-            Directory.CreateDirectory(Path.Combine(runDirectory, "travail"));
+            Directory.CreateDirectory(Path.Combine(runDirectory, ExecutionConsts.WorkingDirectoryName));
 
             // Result directories
-            Directory.CreateDirectory(Path.Combine(runDirectory, "res"));
+            Directory.CreateDirectory(Path.Combine(runDirectory, ExecutionConsts.ResultsDirectoryName));
         }
 
         private void WriteRainInput(HydraInputWriterContext context)
