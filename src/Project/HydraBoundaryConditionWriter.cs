@@ -184,7 +184,7 @@ public class HydraBoundaryConditionWriter : HydraBoundaryConditionWriterBase, IH
     private static void AppendStartValue(StringBuilder sb, TimeIntervalValue intervalValue)
     {
         sb.AppendFormat(Consts.HydraCulture, "{0};{1:0.000}",
-            intervalValue.Start.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture), intervalValue.Value).AppendLine();
+            intervalValue.Start.ToString(Consts.DateTimeFormat, Consts.HydraCulture), intervalValue.Value).AppendLine();
     }
 
     private static TimeIntervalValue? GetNextIntervalValue(List<TimeIntervalValue> intervalValues, int index)
@@ -208,7 +208,7 @@ public class HydraBoundaryConditionWriter : HydraBoundaryConditionWriterBase, IH
 
     private static void AppendEmptyValue(StringBuilder sb, DateTime dateTime)
     {
-        sb.AppendFormat(Consts.HydraCulture, "{0};", dateTime.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture))
+        sb.AppendFormat(Consts.HydraCulture, "{0};", dateTime.ToString(Consts.DateTimeFormat, Consts.HydraCulture))
             .AppendLine();
     }
 

@@ -22,9 +22,9 @@ namespace FendaVia.Influx.Hydra.Project
         
             AppendHeader("Commun");
             // Dates, like numbers, are written in HydraCulture.
-            AppendElement("debut", startInfo.TimeOfForecast.ToString("dd/MM/yyyy HH:mm", Consts.HydraCulture));
-            AppendElement("debut_separe", startInfo.TimeOfForecast.ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
-            AppendElement("fin_separe", (startInfo.TimeOfForecast + startInfo.Forecast).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
+            AppendElement("debut", startInfo.TimeOfForecast.ToString(Consts.HydraDateTimeFormat, Consts.HydraCulture));
+            AppendElement("debut_separe", startInfo.TimeOfForecast.ToString(Consts.DateTimeCmdFormat, Consts.HydraCulture));
+            AppendElement("fin_separe", (startInfo.TimeOfForecast + startInfo.Forecast).ToString(Consts.DateTimeCmdFormat, Consts.HydraCulture));
             // TimeSpan values are written as decimal hours, for example a 48 hour forecast gives
             // "48.000".
             AppendElement("tfinh", startInfo.Forecast);
@@ -34,8 +34,8 @@ namespace FendaVia.Influx.Hydra.Project
             AppendElement("trstarth", -startInfo.Hindcast);
         
             AppendElement("tsaveh", startInfo.SaveTime);
-            AppendElement("date_saveh", (startInfo.TimeOfForecast + startInfo.SaveTime).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
-            AppendElement("date_ini", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
+            AppendElement("date_saveh", (startInfo.TimeOfForecast + startInfo.SaveTime).ToString(Consts.DateTimeCmdFormat, Consts.HydraCulture));
+            AppendElement("date_ini", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString(Consts.DateTimeCmdFormat, Consts.HydraCulture));
 
             AppendElement("ioption_sav", 1);
             AppendElement("time_step", runConfiguration.InputTimeStep);
@@ -74,7 +74,7 @@ namespace FendaVia.Influx.Hydra.Project
                 // The save directory name is derived from the hotstart run number, for example run
                 // 7 gives "SAVETR7".
                 AppendElement("rep_savetr", $"SAVETR{hotstart.RunNumber}");
-                AppendElement("debut_savetr", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString("yyyy MM dd  HH mm", Consts.HydraCulture));
+                AppendElement("debut_savetr", (startInfo.TimeOfForecast - startInfo.Hindcast).ToString(Consts.DateTimeCmdFormat, Consts.HydraCulture));
             }
             else
             {
@@ -137,7 +137,7 @@ namespace FendaVia.Influx.Hydra.Project
                 return ((TimeSpan)value).TotalHours.ToString("0.000", Consts.HydraCulture);
 
             if (value is DateTime)
-                return ((DateTime)value).ToString("dd/MM/yyyy HH:mm", Consts.HydraCulture);
+                return ((DateTime)value).ToString(Consts.HydraDateTimeFormat, Consts.HydraCulture);
 
             return value.ToString();
         }

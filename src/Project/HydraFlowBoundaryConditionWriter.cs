@@ -33,7 +33,7 @@ public class HydraFlowBoundaryConditionWriter : HydraBoundaryConditionWriterBase
                 foreach (TimeValue<double> value in values)
                 {
                     sb.AppendFormat(Consts.HydraCulture, "{0};{1:0.000}",
-                        value.Time.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture),
+                        value.Time.ToString(Consts.DateTimeFormat, Consts.HydraCulture),
                         value.Value).AppendLine();
                 }
             }
