@@ -56,7 +56,7 @@ namespace FendaVia.Influx.Hydra.Project
         {
             // The flood instruction file is referenced only when variable level rules were
             // written, and "nul" disables it.
-            this.AppendElement("cons_crues", hasVariableLevelBoundariesConditions ? @"..\CONS_CRUES.CRU" : "nul");
+            this.AppendElement("cons_crues", hasVariableLevelBoundariesConditions ? Consts.FloodInstructionFilePath : Consts.NullValue);
         }
 
         private void AppendHotstart(HydraModelExecution hotstart, HydraModelRunStartInfo startInfo, bool magesV1Model)
@@ -78,14 +78,14 @@ namespace FendaVia.Influx.Hydra.Project
             }
             else
             {
-                AppendElement("rep_ini", "nul");
+                AppendElement("rep_ini", Consts.NullValue);
                 if(magesV1Model)
                 {
-                    AppendElement("scenario_ini", "nul");
+                    AppendElement("scenario_ini", Consts.NullValue);
                 }
                 AppendElement("has_savetr", 0);
-                AppendElement("rep_savetr", "nul");
-                AppendElement("debut_savetr", "nul");
+                AppendElement("rep_savetr", Consts.NullValue);
+                AppendElement("debut_savetr", Consts.NullValue);
             }
         }
 
@@ -130,7 +130,7 @@ namespace FendaVia.Influx.Hydra.Project
             // A null value is written as "nul", the same placeholder used for disabled options.
             if (value == null)
             {
-                return "nul";
+                return Consts.NullValue;
             }
 
             if (value is TimeSpan)
