@@ -180,12 +180,12 @@ namespace FendaVia.Influx.Hydra.Project
 
             if (isHydraTypeExceptionStatus)
             {
-                return invert == null ? (double?)null : (double)invert + 10;
+                return invert == null ? null : (double)invert + 10;
             }
 
             if (clearingMode != null)
             {
-                switch ((ClearingMode)clearingMode)
+                switch (clearingMode)
                 {
                     case ClearingMode.DownwardClearing:
                         return roof;
@@ -202,7 +202,7 @@ namespace FendaVia.Influx.Hydra.Project
         {
             if (clearingMode != null)
             {
-                switch ((ClearingMode)clearingMode)
+                switch (clearingMode)
                 {
                     case ClearingMode.DownwardClearing:
                         return invert;
