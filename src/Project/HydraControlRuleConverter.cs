@@ -48,7 +48,7 @@ namespace FendaVia.Influx.Hydra.Project
         
         private static IDictionary<string, IList<Link>> GroupLinksBySubModel(IList<Link> regulatedLinks)
         {
-            Dictionary<string, IList<Link>> dictionary = new();
+            Dictionary<string, IList<Link>> linksGroupedBySubModel = new();
 
             foreach(var link in regulatedLinks) 
             {
@@ -60,15 +60,15 @@ namespace FendaVia.Influx.Hydra.Project
                     throw new InvalidOperationException("Sub model extended property is missing for link " + link.Id);
                 }
                 
-                if(!dictionary.ContainsKey(subModel)) 
+                if(!linksGroupedBySubModel.ContainsKey(subModel)) 
                 {
-                    dictionary.Add(subModel, new List<Link>());
+                    linksGroupedBySubModel.Add(subModel, new List<Link>());
                 }
 
-                dictionary[subModel].Add(link);
+                linksGroupedBySubModel[subModel].Add(link);
             }
 
-            return dictionary;
+            return linksGroupedBySubModel;
         }
     }
 }
