@@ -22,7 +22,7 @@ namespace FendaVia.Influx.Hydra
             // The escaped "h" is a literal letter and underscores replace colons, so the name can
             // be used in a path. For example, 2024-03-05 14:30 gives "2024_03_05_14h30". Two
             // forecasts in the same minute get the same name.
-            return modelExecution.ForecastTime.ToString("yyyy_MM_dd_HH\\hmm");
+            return modelExecution.ForecastTime.ToString(Consts.ScenarioFormat);
         }
     }
 }
