@@ -13,8 +13,8 @@ namespace FendaVia.Influx.Hydra.Execution
             ValidationHelper.IsNotNullOrWhiteSpace(runDirectory);
             // TR is created when absent, but the travail source folder must already exist or
             // GetFiles throws.
-            string travailDirectory = Path.Combine(runDirectory, @"TR");
-            string sourceDirectory = Path.Combine(runDirectory, "travail");
+            string travailDirectory = Path.Combine(runDirectory, ExecutionConsts.CloneInputsDirectoryName);
+            string sourceDirectory = Path.Combine(runDirectory, ExecutionConsts.WorkingDirectoryName);
             if (!Directory.Exists(travailDirectory))
             {
                 Directory.CreateDirectory(travailDirectory);
@@ -27,18 +27,18 @@ namespace FendaVia.Influx.Hydra.Execution
             }
 
             // Files not found are skipped silently, so a run proceeds with whatever subset exists.
-            CopyFile("apports_temps_sec.qts", sourceDirectory, travailDirectory);
+            CopyFile(Consts.DryWeatherInflowFilename, sourceDirectory, travailDirectory);
             // These files come from the run directory itself, while the others come from its
             // travail subfolder.
-            CopyFile("init_bassin.cfg", runDirectory, travailDirectory);
-            CopyFile("deroutage.drt", sourceDirectory, travailDirectory);
-            CopyFile("controle_defaut.txt", runDirectory, travailDirectory);
-            CopyFile("etats-contraints.cfg", runDirectory, travailDirectory);
-            CopyFile("Niveaux.ZCRU", runDirectory, travailDirectory);
-            CopyFile("parametrage.dat", runDirectory, travailDirectory);
-            CopyFile("VariablesProcedes.dat", runDirectory, travailDirectory);
-            CopyFile("F_HY.txt", runDirectory, travailDirectory);
-            CopyFile("mesd.txt", runDirectory, travailDirectory);
+            CopyFile(Consts.HydraStorageTankInitFileName, runDirectory, travailDirectory);
+            CopyFile(Consts.ReroutingFilename, sourceDirectory, travailDirectory);
+            CopyFile(Consts.RtcDefaultFileName, runDirectory, travailDirectory);
+            CopyFile(Consts.RtcFileName, runDirectory, travailDirectory);
+            CopyFile(Consts.LevelBoundariesConditionsFileName, runDirectory, travailDirectory);
+            CopyFile(Consts.SettingFileName, runDirectory, travailDirectory);
+            CopyFile(Consts.BoundaryConditionsFileName, runDirectory, travailDirectory);
+            CopyFile(Consts.FlowBoundariesConditionsFileName, runDirectory, travailDirectory);
+            CopyFile(Consts.FlowBoundariesConditionsFileNameMagesV1, runDirectory, travailDirectory);
         }
 
         private static void CopyFile(string fileName, string sourceDirectoryPath, string targetDirectoryPath)
