@@ -13,32 +13,32 @@ namespace FendaVia.Influx.Hydra.Execution
             ValidationHelper.IsNotNullOrWhiteSpace(runDirectory);
             // TR is created when absent, but the travail source folder must already exist or
             // GetFiles throws.
-            string travailDirectory = Path.Combine(runDirectory, ExecutionConsts.CloneInputsDirectoryName);
+            string targetDirectory = Path.Combine(runDirectory, ExecutionConsts.CloneInputsDirectoryName);
             string sourceDirectory = Path.Combine(runDirectory, ExecutionConsts.WorkingDirectoryName);
-            if (!Directory.Exists(travailDirectory))
+            if (!Directory.Exists(targetDirectory))
             {
-                Directory.CreateDirectory(travailDirectory);
+                Directory.CreateDirectory(targetDirectory);
             }
 
             // Every .rad file in the travail folder is copied, whatever its name.
             foreach (var file in Directory.GetFiles(sourceDirectory, "*.rad"))
             {
-                CopyFile(Path.GetFileName(file), sourceDirectory, travailDirectory);
+                CopyFile(Path.GetFileName(file), sourceDirectory, targetDirectory);
             }
 
             // Files not found are skipped silently, so a run proceeds with whatever subset exists.
-            CopyFile(Consts.DryWeatherInflowFilename, sourceDirectory, travailDirectory);
+            CopyFile(Consts.DryWeatherInflowFilename, sourceDirectory, targetDirectory);
             // These files come from the run directory itself, while the others come from its
             // travail subfolder.
-            CopyFile(Consts.HydraStorageTankInitFileName, runDirectory, travailDirectory);
-            CopyFile(Consts.ReroutingFilename, sourceDirectory, travailDirectory);
-            CopyFile(Consts.RtcDefaultFileName, runDirectory, travailDirectory);
-            CopyFile(Consts.RtcFileName, runDirectory, travailDirectory);
-            CopyFile(Consts.LevelBoundariesConditionsFileName, runDirectory, travailDirectory);
-            CopyFile(Consts.SettingFileName, runDirectory, travailDirectory);
-            CopyFile(Consts.BoundaryConditionsFileName, runDirectory, travailDirectory);
-            CopyFile(Consts.FlowBoundariesConditionsFileName, runDirectory, travailDirectory);
-            CopyFile(Consts.FlowBoundariesConditionsFileNameMagesV1, runDirectory, travailDirectory);
+            CopyFile(Consts.HydraStorageTankInitFileName, runDirectory, targetDirectory);
+            CopyFile(Consts.ReroutingFilename, sourceDirectory, targetDirectory);
+            CopyFile(Consts.RtcDefaultFileName, runDirectory, targetDirectory);
+            CopyFile(Consts.RtcFileName, runDirectory, targetDirectory);
+            CopyFile(Consts.LevelBoundariesConditionsFileName, runDirectory, targetDirectory);
+            CopyFile(Consts.SettingFileName, runDirectory, targetDirectory);
+            CopyFile(Consts.BoundaryConditionsFileName, runDirectory, targetDirectory);
+            CopyFile(Consts.FlowBoundariesConditionsFileName, runDirectory, targetDirectory);
+            CopyFile(Consts.FlowBoundariesConditionsFileNameMagesV1, runDirectory, targetDirectory);
         }
 
         private static void CopyFile(string fileName, string sourceDirectoryPath, string targetDirectoryPath)
