@@ -191,16 +191,16 @@ namespace FendaVia.Influx.Hydra.Execution
             switch (hydraulicModelResultType)
             {
                 case HydraulicModelResultType.Flow:
-                    return 3;
+                    return Consts.RoundPrecisionThreeDigits;
                 case HydraulicModelResultType.Pressure:
                 case HydraulicModelResultType.Velocity:
                 case HydraulicModelResultType.EflowVqObs:
                 case HydraulicModelResultType.PressureObs:
-                    return 2;
+                    return Consts.RoundPrecisionTwoDigits;
                 case HydraulicModelResultType.Level:
-                    return 5;
+                    return Consts.RoundPrecision;
                 default:
-                    return 5;
+                    return Consts.RoundPrecision;
             }
         }
 
