@@ -66,7 +66,7 @@ namespace FendaVia.Influx.Hydra.Execution
 
                         // Other links use G1 / G3 * length, guarded to 0 when G3 is 0; outside
                         // MagesV1, pipes whose type is not PipeWithoutPressure report G4 instead.
-                        var velocity = isMagesV1Model ? (Func<Link, HydraRunElementResult, double>)((l, r) => r.G3 == 0 ? 0 : r.G1 / r.G3 * l.Length) : ((l, r) => l.GetPipeType() != "PipeWithoutPressure" ? r.G4 : r.G3 == 0 ? 0 : r.G1 / r.G3 * l.Length);
+                        var velocity = isMagesV1Model ? (Func<Link, HydraRunElementResult, double>)((l, r) => r.G3 == 0 ? 0 : r.G1 / r.G3 * l.Length) : ((l, r) => l.GetPipeType() != Consts.ExtendedPropertyHydraPipeWithoutPressure ? r.G4 : r.G3 == 0 ? 0 : r.G1 / r.G3 * l.Length);
                         result.AddRange(ConvertHydraLinkResult(observationElement.Links.Where(l => !l.IsEquipment), hydraResults, velocity, observationElement.Type, resamplingOption, isMagesV1Model));
                         // For EflowVqObs only junction nodes are converted.
                         result.AddRange(ConvertHydraNodeResult(observationElement.Nodes.Where(n => n.Type == NodeType.Junction), hydraResults, r => r.G3, observationElement.Type, resamplingOption));
@@ -142,7 +142,7 @@ namespace FendaVia.Influx.Hydra.Execution
             {
                 // For MagesV1 pipes with pressure, results are looked up under the upstream node
                 // id, but the output is still keyed by the link id.
-                var nodeId = (isMagesV1Model && !link.IsEquipment && link.GetPipeType() != "PipeWithoutPressure") ? link.UpstreamNodeId : link.Id;
+                var nodeId = (isMagesV1Model && !link.IsEquipment && link.GetPipeType() != Consts.ExtendedPropertyHydraPipeWithoutPressure) ? link.UpstreamNodeId : link.Id;
                 var rawResults = hydraResults.GetResults(nodeId);
                 if (rawResults is { Count: > 0 })
                 {
