@@ -44,7 +44,7 @@ public class HydraImportPersistenceService : IHydraImportPersistenceService
             if (eq == null)
             {
                 context.AddEntity(entity);
-                reportingService.Report(HydraImportReportMetric.AddedEquipment.ToString("g"), (string)null);
+                reportingService.Report(HydraImportReportMetric.AddedEquipment.ToString("g"), null);
             }
             else
             {
@@ -52,7 +52,7 @@ public class HydraImportPersistenceService : IHydraImportPersistenceService
                 if (eq.UpdateModelFields(entity))
                 {
                     context.UpdateEntity(eq);
-                    reportingService.Report(HydraImportReportMetric.UpdatedEquipment.ToString("g"), (string)null);
+                    reportingService.Report(HydraImportReportMetric.UpdatedEquipment.ToString("g"), null);
                 }
 
                 // Matched equipment is removed from the list, so what is left after the loop was
@@ -67,7 +67,7 @@ public class HydraImportPersistenceService : IHydraImportPersistenceService
             // Equipment of this model absent from the import is deleted, so a partial or filtered
             // import removes the rest.
             context.DeleteEntity(eq);
-            reportingService.Report(HydraImportReportMetric.DeletedEquipment.ToString("g"), (string)null);
+            reportingService.Report(HydraImportReportMetric.DeletedEquipment.ToString("g"), null);
         }
     }
 }
