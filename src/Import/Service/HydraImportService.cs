@@ -28,11 +28,9 @@ public class HydraImportService : IHydraModelImportService
         var modelObjects = ImportModelObjects(context);
         var modelEntities = ConvertHydraObjectToModelEntities(context, modelObjects);
 
-        var result = new HydraModelImportResult(
+        return new HydraModelImportResult(
             modelEntities,
             BuildHydraulicModelStructure(modelObjects));
-
-        return result;
     }
 
     private HydraulicModelStructure BuildHydraulicModelStructure(HydraModelImport import)
