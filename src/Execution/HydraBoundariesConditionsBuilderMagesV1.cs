@@ -40,7 +40,7 @@ namespace FendaVia.Influx.Hydra.Execution
             var boundaryConfigurations = this.hydraRunConfiguration.HydraVariableBoundaryConfigurations;
             // One query window and step is shared by every boundary and time series, so all
             // produced inputs cover the same start to end range.
-            var queryDataStatic = new ModelInputDataQuery(start, end, timeStep);
+            var modelInputDataQuery = new ModelInputDataQuery(start, end, timeStep);
 
             // A boundary with no HydraVariableTimeSeries, or with no condition, is always taken;
             // only a present condition can exclude it for this forecast time.
@@ -48,7 +48,7 @@ namespace FendaVia.Influx.Hydra.Execution
             {
                 // Each applicable boundary yields one input per non-null time series, so a
                 // boundary with an empty collection adds nothing.
-                result.AddRange(ConvertAllTimeSeries(boundaryConfiguration, queryDataStatic));
+                result.AddRange(ConvertAllTimeSeries(boundaryConfiguration, modelInputDataQuery));
             }
 
             return result;
