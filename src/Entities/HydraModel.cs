@@ -130,8 +130,8 @@ public class HydraModel : HydraulicModel
 
         // Example: "Basin_1" passes, while "1Basin" and "Basin-1" fail. An empty or null Name does
         // not match either.
-        Regex r = new ("^[a-zA-Z][a-zA-Z0-9_]*$");
-        if (!r.IsMatch(Name ?? string.Empty))
+        Regex namePattern = new ("^[a-zA-Z][a-zA-Z0-9_]*$");
+        if (!namePattern.IsMatch(Name ?? string.Empty))
         {
             context.AddError(new ObjectValidationError(ObjectValidationErrorType.CriticalWarning, HydraResources.InvalidModelName));
         }
