@@ -7,17 +7,17 @@ namespace FendaVia.Influx.Hydra;
 internal static class ExecutionConsts
 {
     /// <summary>
-    ///     Gets algae working directory (travail).
+    ///     Gets the working directory (travail).
     /// </summary>
     public const string WorkingDirectoryName = "travail";
 
     /// <summary>
-    ///     Gets algae result directory (res).
+    ///     Gets the result directory (res).
     /// </summary>
     public const string ResultsDirectoryName = "res";
 
     /// <summary>
-    ///     Gets algae clone input directory (TR).
+    ///     Gets the clone input directory (TR).
     /// </summary>
     public const string CloneInputsDirectoryName = "TR";
 }
