@@ -15,9 +15,9 @@ namespace FendaVia.Influx.Hydra.Project
 
         protected TraceSource Trace { get; } = Consts.CreateTraceSource();
 
-        public HydraReroutingInputWriter(IHydraReroutingWriter inflowWriter)
+        public HydraReroutingInputWriter(IHydraReroutingWriter reroutingWriter)
         {
-            this.writer = inflowWriter;
+            this.writer = reroutingWriter;
         }
 
         [ExcludeFromCodeCoverage]

@@ -181,9 +181,8 @@ namespace FendaVia.Influx.Hydra.Project
 		{
 			for (var step = 0; step < stepCount; step++)
 			{
-				var timeInMinute = reader.ReadSingle();
-				// The time value is added as hours, despite its name.
-				var time = query.TimeOfForecast.AddHours(timeInMinute).TruncateMillisecond();
+				var timeInHours = reader.ReadSingle();
+				var time = query.TimeOfForecast.AddHours(timeInHours).TruncateMillisecond();
 
 				// Reading stops at the first step after the query window; a step before StartTime
 				// is read but gives no results.

@@ -40,13 +40,13 @@ namespace FendaVia.Influx.Hydra.Project
             logger.LogInformation("Generating storage tank initial conditions '{0}'", initialConditionsModelFilePath);
             // The file is always created or overwritten, so a previous run's content never
             // survives into this one.
-            using (var standardRainFileWriter = new StreamWriter(initialConditionsModelFilePath, append: false))
+            using (var initialConditionsFileWriter = new StreamWriter(initialConditionsModelFilePath, append: false))
             {
                 // Without a hotstart the file is still created but left empty, so only hotstart
                 // runs carry tank starting levels.
                 if (context.Hotstart != null)
                 {
-                    standardRainFileWriter.Write(hydraInitialConditionWriter.Write(context.StorageTankInitialConditions));
+                    initialConditionsFileWriter.Write(hydraInitialConditionWriter.Write(context.StorageTankInitialConditions));
                 }
             }
             // Logged after the writer is disposed, so the content has been flushed when this
