@@ -69,8 +69,7 @@ namespace FendaVia.Influx.Hydra.Project
                 hydraSpatialRainBoundariesInput.RainDataScale,
                 context.MagesV1Model);
             
-            var rainDataFile = hydraSpatialRainFileWriter.WriteRainFile(context.ModelExecution, spatialContext);
-            return rainDataFile;
+            return hydraSpatialRainFileWriter.WriteRainFile(context.ModelExecution, spatialContext);
         }
     }
 }

@@ -53,8 +53,7 @@ namespace FendaVia.Influx.Hydra.Project
                 }
                 else
                 {
-                    var v = timeValue.Value.ToString("F3", Consts.HydraCulture);
-                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture) + ";" + v);
+                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture) + ";" + timeValue.Value.ToString("F3", Consts.HydraCulture));
                 }
             }
         }
