@@ -30,7 +30,7 @@ namespace FendaVia.Influx.Hydra.Project.Input.InitialConditions
 			foreach (var condition in storageTankInitConditions)
 			{
 				// Only the first value of each series is used as the start level.
-				TimeValue<double> firstValue = ((IEnumerable<TimeValue<double>>)condition.Values).FirstOrDefault();
+				TimeValue<double> firstValue = condition.Values.FirstOrDefault();
 
 				// Manage empty initial conditions
 				var valueStr = firstValue == null
