@@ -29,7 +29,7 @@ namespace FendaVia.Influx.Hydra.Project
 
             // Fixed file name with no scenario prefix, so each run folder holds a single rerouting
             // file.
-            string reroutingFile = Path.Combine(Path.Combine(context.ModelExecution.RunDirectory, "travail"), "deroutage.drt");
+            string reroutingFile = Path.Combine(Path.Combine(context.ModelExecution.RunDirectory, ExecutionConsts.WorkingDirectoryName), Consts.ReroutingFilename);
             Trace.TraceInformation("Generating rerouting file '" + reroutingFile + "'...");
             // The file is always overwritten; an empty rerouting list still produces an empty
             // file.

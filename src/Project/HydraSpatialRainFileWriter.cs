@@ -30,7 +30,7 @@ namespace FendaVia.Influx.Hydra.Project
         {
             // The scenario name prefixes the file name, so scenarios sharing a run folder do not
             // overwrite each other's rain.
-            string rainDataFilename = $"{modelExecution.GetScenarioName()}_pluie_radar.txt";
+            string rainDataFilename = string.Format(Consts.RainMatrixFilenamePattern, modelExecution.GetScenarioName());
             string rainDataFile = GetRunFilePath(modelExecution, rainDataFilename);
             Trace.TraceInformation("Generating rain matrix file '" + rainDataFilename + "'...");
             // Overwrites any existing file; disposing the writer flushes the data before the path
@@ -53,7 +53,7 @@ namespace FendaVia.Influx.Hydra.Project
             ValidationHelper.IsNotNull(modelExecution, nameof(modelExecution));
             ValidationHelper.IsNotNullOrWhiteSpace(rainDataFile, nameof(rainDataFile));
 
-            string rainConfigurationFilename = $"{modelExecution.GetScenarioName()}_meteo.plu";
+            string rainConfigurationFilename = string.Format(Consts.RainConfigFilenamePattern, modelExecution.GetScenarioName());
             string rainConfigFile = GetRunFilePath(modelExecution, rainConfigurationFilename);
             Trace.TraceInformation("Generating rain configuration file '" + rainConfigurationFilename + "'...");
             using (var rainDataConfigFileWriter = new StreamWriter(rainConfigFile, append: false))
@@ -71,7 +71,7 @@ namespace FendaVia.Influx.Hydra.Project
         /// </summary>
         private static string GetRunFilePath(HydraModelExecution modelExecution, string filename)
         {
-            return Path.Combine(Path.Combine(modelExecution.RunDirectory, "travail"), filename);
+            return Path.Combine(Path.Combine(modelExecution.RunDirectory, ExecutionConsts.WorkingDirectoryName), filename);
         }
     }
 }

@@ -34,7 +34,7 @@ namespace FendaVia.Influx.Hydra.Project
         {
             // The name joins scenario and sub-model, e.g. scenario "S1" and sub-model "north" give
             // "S1_north.rad".
-            string rainDataFilename = $"{modelExecution.GetScenarioName()}_{submodelName}.rad";
+            string rainDataFilename = string.Format(Consts.RainStandardFilenamePattern, modelExecution.GetScenarioName(), submodelName);
             string rainDataFile = GetRunFilePath(modelExecution, rainDataFilename);
             Trace.TraceInformation("Generating standard rain file '" + rainDataFilename + "'...");
             // Overwrites any earlier file of the same name; the "travail" folder must already
@@ -48,7 +48,7 @@ namespace FendaVia.Influx.Hydra.Project
 
         private static string GetRunFilePath(HydraModelExecution modelExecution, string filename)
         {
-            return Path.Combine(Path.Combine(modelExecution.RunDirectory, "travail"), filename);
+            return Path.Combine(Path.Combine(modelExecution.RunDirectory, ExecutionConsts.WorkingDirectoryName), filename);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace FendaVia.Influx.Hydra.Project
 
             // The file sits directly in the run folder, not in its "travail" subfolder like the
             // rain and rerouting files.
-            string initialConditionsModelFilePath = Path.Combine(context.ModelExecution.RunDirectory, "init_bassin.cfg");
+            string initialConditionsModelFilePath = Path.Combine(context.ModelExecution.RunDirectory, Consts.HydraStorageTankInitFileName);
 
             logger.LogInformation("Generating storage tank initial conditions '{0}'", initialConditionsModelFilePath);
             // The file is always created or overwritten, so a previous run's content never

@@ -38,7 +38,7 @@ namespace FendaVia.Influx.Hydra.Project
         private void WriteDefaultRtcRulesFiles(string runDirectory, DateTime runStartTime, DateTime timeOfForecast, IList<Link> regulatedLinks)
         {
             // Overwrites any default rules file already in the run folder.
-            using (var stream = new StreamWriter(Path.Combine(runDirectory, "controle_defaut.txt"), false))
+            using (var stream = new StreamWriter(Path.Combine(runDirectory, Consts.RtcDefaultFileName), false))
             {
                 stream.Write(hydraControlRuleConverter.GetDefaultRulesString(runStartTime, timeOfForecast, regulatedLinks));
             }
@@ -49,7 +49,7 @@ namespace FendaVia.Influx.Hydra.Project
             // Overwrites the rules file in the run folder. The conversion runs inside the using
             // block, so a conversion failure still leaves the file created, with nothing written
             // to it.
-            using (var stream = new StreamWriter(Path.Combine(context.ModelExecution.RunDirectory, "etats-contraints.cfg"), false))
+            using (var stream = new StreamWriter(Path.Combine(context.ModelExecution.RunDirectory, Consts.RtcFileName), false))
             {
                 var result = stringControlRuleConverter.ConvertControlRules(controlRulesConversionContext);
                 stream.Write(result.ControlRulesString);

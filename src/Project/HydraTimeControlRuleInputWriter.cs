@@ -43,7 +43,7 @@ public class HydraTimeControlRuleInputWriter : IHydraTimeControlRuleInputWriter
     {
         // Passing false overwrites any etats-contraints.cfg left by an earlier write to the same
         // run directory.
-        using (var stream = new StreamWriter(Path.Combine(context.ModelExecution.RunDirectory, "etats-contraints.cfg"), false))
+        using (var stream = new StreamWriter(Path.Combine(context.ModelExecution.RunDirectory, Consts.RtcFileName), false))
         {
             var conversionResult = timeControlRuleConverter.ConvertControlRules(controlRulesConversionContext);
 
@@ -59,7 +59,7 @@ public class HydraTimeControlRuleInputWriter : IHydraTimeControlRuleInputWriter
     {
         // Every regulated link, including one whose rules were all filtered out, gets a default
         // rule entry in controle_defaut.txt.
-        using (var defaultRulesFile = new StreamWriter(Path.Combine(runDirectory, "controle_defaut.txt"), false))
+        using (var defaultRulesFile = new StreamWriter(Path.Combine(runDirectory, Consts.RtcDefaultFileName), false))
         {
             defaultRulesFile.Write(controlRuleConverter.GetDefaultRulesString(runStartTime, timeOfForecast, regulatedLinks));
         }
