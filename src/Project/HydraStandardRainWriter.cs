@@ -49,11 +49,11 @@ namespace FendaVia.Influx.Hydra.Project
                 // has no gaps.
                 if (timeValue.IsEmpty)
                 {
-                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture) + ";" + 0.ToString("F3", Consts.HydraCulture));
+                    output.WriteLine(timeValue.Time.ToString(Consts.DateTimeFormat, Consts.HydraCulture) + ";" + 0.ToString("F3", Consts.HydraCulture));
                 }
                 else
                 {
-                    output.WriteLine(timeValue.Time.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture) + ";" + timeValue.Value.ToString("F3", Consts.HydraCulture));
+                    output.WriteLine(timeValue.Time.ToString(Consts.DateTimeFormat, Consts.HydraCulture) + ";" + timeValue.Value.ToString("F3", Consts.HydraCulture));
                 }
             }
         }

@@ -148,11 +148,11 @@ public class HydraTimeControlRuleConverter: HydraControlRuleBaseConverter, IHydr
     {
         // Each value line is the start time, a semicolon and the value with three decimals, e.g.
         // "2024-01-01 06:00:00;0.500".
-        builder.AppendFormat(Consts.HydraCulture, "{0};{1:0.000}", regulationStartTime.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture), regulationValue).AppendLine();
+        builder.AppendFormat(Consts.HydraCulture, "{0};{1:0.000}", regulationStartTime.ToString(Consts.DateTimeFormat, Consts.HydraCulture), regulationValue).AppendLine();
     }
     
     private static void AppendEmptyEndTimeValue(StringBuilder builder, DateTime regulationEndTime)
     {
-        builder.AppendFormat(Consts.HydraCulture, "{0};", regulationEndTime.ToString("yyyy-MM-dd HH:mm:ss", Consts.HydraCulture)).AppendLine();
+        builder.AppendFormat(Consts.HydraCulture, "{0};", regulationEndTime.ToString(Consts.DateTimeFormat, Consts.HydraCulture)).AppendLine();
     }
 }

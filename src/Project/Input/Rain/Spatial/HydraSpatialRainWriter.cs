@@ -70,7 +70,7 @@ namespace FendaVia.Influx.Hydra.Project.Input.Rain.Spatial
 			var culture = Consts.HydraCulture;
 
 			// Time format
-			var timeFormat = magesV1Model ? "dd/MM/yyyy HH:mm" : "yyyy-MM-dd HH:mm:ss";
+			var timeFormat = magesV1Model ? Consts.HydraDateTimeFormat : Consts.DateTimeFormat;
 
 			// Step time
 			output.WriteLine("'" + timeValue.Time.ToString(timeFormat, culture) + "'");
