@@ -28,7 +28,7 @@ namespace FendaVia.Influx.Hydra.Configuration
             public double GroundElevation { get; set; }
         }
 
-        public HydraNodeCsvReaderMagesV1(System.Collections.Generic.IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService) : base(supportedFileHeaders, reportingService, normalizationService)
+        public HydraNodeCsvReaderMagesV1(IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService) : base(supportedFileHeaders, reportingService, normalizationService)
         {
         }
 
@@ -42,12 +42,12 @@ namespace FendaVia.Influx.Hydra.Configuration
                 throw new System.InvalidOperationException("Projection system cannot be null");
             }
 
-            System.Collections.Generic.List<HydraNode> nodes = new System.Collections.Generic.List<HydraNode>();
+            List<HydraNode> nodes = new List<HydraNode>();
             foreach (System.IO.FileInfo file in files.Where(f => IsFileSupported(f.Name)))
             {
-                System.Collections.Generic.IList<ModelNodeCsvLine>
+                IList<ModelNodeCsvLine>
                     modelNodeLines = ProcessFile<ModelNodeCsvLine>(file);
-                System.Collections.Generic.IList<HydraObjectCsvLineGroupMagesV1<ModelNodeCsvLine>>
+                IList<HydraObjectCsvLineGroupMagesV1<ModelNodeCsvLine>>
                     nodeLinesGroup = GroupLines(modelNodeLines);
                 foreach (HydraObjectCsvLineGroupMagesV1<ModelNodeCsvLine> lineGroup in nodeLinesGroup)
                 {

@@ -8,7 +8,7 @@ namespace FendaVia.Influx.Hydra.Configuration
     /// </summary>
     public class HydraObjectCsvLineGroupMagesV1<THydraObject> where THydraObject : ModelObjectBaseCsvLineMagesV1
     {
-        public HydraObjectCsvLineGroupMagesV1(string groupingKey, System.Collections.Generic.IEnumerable<THydraObject> lines)
+        public HydraObjectCsvLineGroupMagesV1(string groupingKey, IEnumerable<THydraObject> lines)
         {
             GroupingKey = groupingKey;
             Lines = lines;
@@ -22,6 +22,6 @@ namespace FendaVia.Influx.Hydra.Configuration
         /// <summary>
         /// GroupLines fills this with a list, so it can be enumerated more than once.
         /// </summary>
-        public System.Collections.Generic.IEnumerable<THydraObject> Lines { get; set; }
+        public IEnumerable<THydraObject> Lines { get; set; }
     }
 }

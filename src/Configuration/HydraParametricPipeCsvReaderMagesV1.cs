@@ -14,7 +14,7 @@ namespace FendaVia.Influx.Hydra.Configuration
     /// </summary>
     public class HydraParametricPipeCsvReaderMagesV1 : HydraObjectCsvReaderMagesV1
     {
-        public HydraParametricPipeCsvReaderMagesV1(System.Collections.Generic.IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService)
+        public HydraParametricPipeCsvReaderMagesV1(IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService)
             : base(supportedFileHeaders, reportingService, normalizationService)
         {
         }
@@ -22,7 +22,7 @@ namespace FendaVia.Influx.Hydra.Configuration
         public override void Process(System.IO.FileInfo[] files, HydraModelImport import,
             ProjectionSystem projection = null)
         {
-            var links = new System.Collections.Generic.List<HydraLink>();
+            var links = new List<HydraLink>();
 
             foreach (var file in files.Where(f => IsFileSupported(f.Name)))
             {

@@ -12,7 +12,7 @@ namespace FendaVia.Influx.Hydra.Configuration
     /// </summary>
     public class HydraPipeWithoutPressureCsvReaderMagesV1 : HydraObjectCsvReaderMagesV1
     {
-        public HydraPipeWithoutPressureCsvReaderMagesV1(System.Collections.Generic.IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService)
+        public HydraPipeWithoutPressureCsvReaderMagesV1(IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService)
             : base(supportedFileHeaders, reportingService, normalizationService)
         {
         }
@@ -20,7 +20,7 @@ namespace FendaVia.Influx.Hydra.Configuration
         public override void Process(System.IO.FileInfo[] files, HydraModelImport import,
             ProjectionSystem projection = null)
         {
-            var links = new System.Collections.Generic.List<HydraLink>();
+            var links = new List<HydraLink>();
             foreach (var file in files.Where(f => IsFileSupported(f.Name)))
             {
                 var lines = ProcessFile<ModelLinkCsvLineMagesV1>(file);

@@ -10,19 +10,19 @@ namespace FendaVia.Influx.Hydra.Configuration
     /// </summary>
     public class HydraPumpCsvReaderMagesV1 : HydraObjectCsvReaderMagesV1
     {
-        public HydraPumpCsvReaderMagesV1(System.Collections.Generic.IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService) : base(supportedFileHeaders, reportingService, normalizationService)
+        public HydraPumpCsvReaderMagesV1(IList<FileHeaderMagesV1> supportedFileHeaders, IHydraImportReportService reportingService, IHydraNormalizationService normalizationService) : base(supportedFileHeaders, reportingService, normalizationService)
         {
         }
 
         public override void Process(System.IO.FileInfo[] files, HydraModelImport import,
             ProjectionSystem projection = null)
         {
-            System.Collections.Generic.List<HydraLink> pumps = new System.Collections.Generic.List<HydraLink>();
+            List<HydraLink> pumps = new List<HydraLink>();
             foreach (System.IO.FileInfo file in files.Where(f => IsFileSupported(f.Name)))
             {
-                System.Collections.Generic.IList<ModelLinkCsvLineMagesV1>
+                IList<ModelLinkCsvLineMagesV1>
                     lines = ProcessFile<ModelLinkCsvLineMagesV1>(file);
-                System.Collections.Generic.IList<HydraObjectCsvLineGroupMagesV1<ModelLinkCsvLineMagesV1>>
+                IList<HydraObjectCsvLineGroupMagesV1<ModelLinkCsvLineMagesV1>>
                     groupedLines = GroupLines(lines);
                 foreach (HydraObjectCsvLineGroupMagesV1<ModelLinkCsvLineMagesV1> group in groupedLines)
                 {

@@ -13,8 +13,8 @@ namespace FendaVia.Influx.Hydra.Execution
     {
         public static HydraSpatialRainBoundariesInput BuildSpatialRainBoundaryCondition(HydraRainBoundaryConfiguration hydraRainBoundaryConfiguration, HydraModelRunStartInfo hydraRunStartInfo)
         {
-            ValidationHelper.IsNotNull(hydraRainBoundaryConfiguration, null);
-            ValidationHelper.IsNotNull(hydraRunStartInfo, null);
+            ValidationHelper.IsNotNull(hydraRainBoundaryConfiguration);
+            ValidationHelper.IsNotNull(hydraRunStartInfo);
 
             // Only non-missing samples between the run start and end are kept, so the input can be
             // empty when no rain data covers the window.

@@ -131,7 +131,7 @@ namespace FendaVia.Influx.Hydra.Project
         /// </summary>
         private static double? ConvertOpeningPercentageToPositionInMeterNgf(Link link, double openingPercentage, ClearingMode clearingMode)
         {
-            ValidationHelper.IsNotNull(link, null);
+            ValidationHelper.IsNotNull(link);
 
             var hydraType = link.GetHydraType();
             if (hydraType == null)

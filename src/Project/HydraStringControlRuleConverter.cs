@@ -21,7 +21,7 @@ namespace FendaVia.Influx.Hydra.Project
         /// </summary>
         public HydraControlRulesConversionResult ConvertControlRules(HydraControlRulesConversionContext context)
         {
-            ValidationHelper.IsNotNull(context, null);
+            ValidationHelper.IsNotNull(context);
 
             var result = new HydraControlRulesConversionResult();
             var builder = new StringBuilder();
